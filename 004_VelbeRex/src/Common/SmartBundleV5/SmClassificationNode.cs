@@ -1,0 +1,11 @@
+using System;
+
+namespace VelbeRex.Common.SmartBundleV5
+{
+    [Serializable]
+    public class SmClassificationNode : SmBaseClass
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace VelbeRex.Common.SmartBundleV5
+{
+    [Serializable]
+    public class SmCompany : SmBaseClass
+    {
+        public SmCompanyType Type { get; set; }
+        public int Id { get; set; }
+    }
+}

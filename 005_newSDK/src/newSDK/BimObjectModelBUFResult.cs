@@ -1,0 +1,9 @@
+namespace newSDK
+{
+    /// <summary>
+    /// Marks a model file entry in Files.
+    /// </summary>
+    public class BimObjectModelBUFResult : BaseBimObjectBUFResult
+    {
+    }
+}

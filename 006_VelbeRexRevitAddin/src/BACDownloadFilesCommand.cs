@@ -1,0 +1,67 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using VelbeRex.Revit.Addin.Tools.Auxiliary;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace VelbeRex.Revit.Addin
+{
+  /// <summary>
+  /// Sends "download_sync" with the single argument "files" for the active document.
+  /// </summary>
+  [Transaction(TransactionMode.Manual)]
+  public class BACDownloadFilesCommand : BACCommandeBase
+  {
+
+    public override bool NeedSynchrone()
+    {
+      return true;
+    }
+
+    // execute
+    public override Result BACExecute(UIApplication uiApp)
+    {
+      List<string> command = new List<string>();
+      command.Add("files");
+      GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Download");
+
+      // Reads the active document directly, so it needs one here although availability does not
+      // check for it.
+      GlobalApplication.sBacEngineMgr.SendCommand("download_sync", RevitDocumentManager.GetDocumentId(uiApp.ActiveUIDocument.Document), command.ToArray(), false);
+
+      return Result.Succeeded;
+    }
+    public class Availability : BACAvailabilityBase
+    {
+      public override bool NeedSynchrone()
+      {
+        return true;
+      }
+
+      //
+      public override bool BACIsCommandAvailable(UIApplication a, CategorySet b)
+      {
+        // Needs the plug-in initialised, a connected user, internet access and the command
+        // enabled.
+        if (ExternalApplication.sPluginInitialised == false)
+          return false;
+
+        if (ExternalApplication.GetCommandEnableState(ExternalApplication.sIsUserConnected) == false)
+          return false;
+
+        if (GlobalApplication.IsInternetAvailable() == false)
+          return false;
+
+        if (ExternalApplication.GetCommandEnableState(ExternalApplication.sCmdDownloadFiles) == false)
+          return false;
+
+        return true;
+      }
+
+    } // end class
+
+  } // end class
+
+} // end namespace
