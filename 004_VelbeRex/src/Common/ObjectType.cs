@@ -8,6 +8,7 @@ namespace VelbeRex.Common
     {
         UserContent = 0,
         GenericOfficial = 1,
-        Official = 2        
+        Official = 2,
+        Generic = 3
     }
 }

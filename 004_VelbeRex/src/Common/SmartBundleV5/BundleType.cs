@@ -7,6 +7,7 @@ namespace VelbeRex.Common.SmartBundleV5
     {
         Download,
         Upload,
-        Update
+        Update,
+        Publish
     }
 }

@@ -8,6 +8,7 @@ namespace VelbeRex.Core.Domain.SmartDownload
     {
         Download,
         Upload,
-        Update
+        Update,
+        Publish
     }
 }
