@@ -418,18 +418,21 @@ namespace VelbeRex
 		{
 		    private object mWrapper;		    
 		    private List<string>		mPaths;
+		    private List<uint>			mIndexes;
 		    
 		    protected BACGetModelToSynchronisedSignal(object inWrapper)
 		    {
 		        mWrapper = inWrapper;
 		        mPaths = new List<string>();
+		        mIndexes = new List<uint>();
 		        uint nbObjects = (uint)mWrapper.GetType().GetMethod("GetObjectsNbr").Invoke(mWrapper, null);
                 for (uint ii=0; ii<nbObjects; ++ii) {
-                    // Null or empty paths are dropped here, so an index in mPaths can differ from
-                    // the engine's own object index once any path has been skipped.
+                    // Null or empty paths are dropped here, so mIndexes keeps the engine's own
+                    // object index of each path kept.
                     string path = mWrapper.GetType().GetMethod("GetPath").Invoke(mWrapper, new object[]{ii}) as string;
                     if (!String.IsNullOrEmpty(path)) {
                         mPaths.Add(path);
+                        mIndexes.Add(ii);
                     }
                 }
             }
@@ -439,12 +442,11 @@ namespace VelbeRex
 		    
 			public void						Done(string inErrorString="") 
 			{
-				// The index passed to SetObjectToSynchro is the position in the filtered list, not
-				// the engine index read in the constructor; with paths [a, "", c], c is sent as
-				// index 1.
+				// Each path goes back under the engine index read in the constructor; with paths
+				// [a, "", c], c is sent as index 2.
 				for (int ii=0; ii<mPaths.Count; ++ii) {
 					if(!String.IsNullOrEmpty(mPaths[ii])) {
-				    	mWrapper.GetType().GetMethod("SetObjectToSynchro").Invoke(mWrapper, new object[]{(uint)ii, mPaths[ii]});
+				    	mWrapper.GetType().GetMethod("SetObjectToSynchro").Invoke(mWrapper, new object[]{mIndexes[ii], mPaths[ii]});
 					}
 				}
 				mWrapper.GetType().GetMethod("Done").Invoke(mWrapper, new object[]{inErrorString});

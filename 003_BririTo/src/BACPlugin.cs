@@ -581,8 +581,8 @@ namespace BririTo
             {
                 foreach (BACObjectCreation curBACObject in mSignal.Objects)
                 {
-                    if ((mSignal.Type == BACCallback.DownloadType.Insert) ||
-                        (mSignal.Type == BACCallback.DownloadType.BimCollaboration))
+                    if ((mSignal.Type == BACCallback.DownloadType.kQuickDownload) ||
+                        (mSignal.Type == BACCallback.DownloadType.kSmartDownload))
                     {
                         string modelPath = curBACObject.ModelPath;
                         RhinoObject inserted = RhinoTools.ImportFromFile(modelPath, curBACObject);
@@ -607,7 +607,7 @@ namespace BririTo
                         // Set Object/Variant parameters
                         RhinoTools.BacObjectToRhinoObject(curBACObject, inserted);
                     }
-                    else if (mSignal.Type == BACCallback.DownloadType.BacConfirm)
+                    else if (mSignal.Type == BACCallback.DownloadType.kObjectIdsUpdate)
                     {
                         foreach (RhinoObject curRhinoObject in inDoc.Objects)
                         {
@@ -629,11 +629,12 @@ namespace BririTo
                                         string variantMappingKey = curBACObject.Variants[0].Id;
                                         RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACVariantId, variantMappingKey);
                                     }
+                                    curRhinoObject.CommitChanges();
                                 }
                             }
                         }
                     }
-                    else if (mSignal.Type == BACCallback.DownloadType.BacSynchronizeParameters)
+                    else if (mSignal.Type == BACCallback.DownloadType.kPropertiesUpdate)
                     {
                         foreach (RhinoObject curRhinoObject in inDoc.Objects)
                         {
@@ -657,8 +658,8 @@ namespace BririTo
                             }
                         }
 
-                    } // end if (mSignal.Type == BACCallback.DownloadType.BacSynchronizeParameters) 
-                    else if (mSignal.Type == BACCallback.DownloadType.Reload)
+                    } // end if (mSignal.Type == BACCallback.DownloadType.kPropertiesUpdate) 
+                    else if (mSignal.Type == BACCallback.DownloadType.kObjectUpdate)
                     {
                         foreach (RhinoObject curRhinoObject in inDoc.Objects)
                         {
@@ -682,9 +683,9 @@ namespace BririTo
                             }
                         }
 
-                    } // end if (mSignal.Type == BACCallback.DownloadType.Reload) 
+                    } // end if (mSignal.Type == BACCallback.DownloadType.kObjectUpdate) 
 
-                    else if (mSignal.Type == BACCallback.DownloadType.Confirm)
+                    else if (mSignal.Type == BACCallback.DownloadType.kDataDownload)
                     {
                         // Confirm applies parameters to an object the user picks, once for each
                         // object in the signal. If the pick returns nothing, that entry is
@@ -695,7 +696,7 @@ namespace BririTo
                             // Set Parameters Value.
                             RhinoTools.BacObjectToRhinoObject(curBACObject, activeObject);
                         }
-                    } // end if (mSignal.Type == BACCallback.DownloadType.Confirm) 
+                    } // end if (mSignal.Type == BACCallback.DownloadType.kDataDownload) 
 
                 } // end foreach (BACObjectCreation curBACObject in mSignal.Objects) 
             }

@@ -7,6 +7,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Rhino.Geometry;
@@ -93,7 +94,7 @@ namespace BririTo
 
             if (property is bool)
             {
-              bacProperty.DataType = BACObjectProperty.EDataType.eBool;
+              bacProperty.DataType = BACObjectProperty.EDataType.kDTBoolean;
               bool temp = (bool)property;
               bacProperty.InternalValue = temp.ToString();
               bacProperty.DisplayValue = temp ? "True" : "False";
@@ -106,7 +107,7 @@ namespace BririTo
               int temp = (int)property;
               bacProperty.InternalValue = temp.ToString();
               bacProperty.DisplayValue = bacProperty.InternalValue;
-              bacProperty.DataType = BACObjectProperty.EDataType.eFloat;
+              bacProperty.DataType = BACObjectProperty.EDataType.kDTNumerical;
               bacProperty.CAOTypeName = Definitions.sRhino_Integer;
             }
 
@@ -115,7 +116,7 @@ namespace BririTo
             {
               bacProperty.InternalValue = property.ToString();
               bacProperty.DisplayValue = bacProperty.InternalValue;
-              bacProperty.DataType = BACObjectProperty.EDataType.eString;
+              bacProperty.DataType = BACObjectProperty.EDataType.kDTString;
               bacProperty.CAOTypeName = Definitions.sRhino_Text;
             }
 
@@ -156,7 +157,7 @@ namespace BririTo
               userAttribute.InternalValue = userStrings.Get(index);
               userAttribute.MappingKey = userAttribute.Name;
               userAttribute.CAOParameterGroupName = Definitions.sRhino_User_Attributes;
-              userAttribute.DataType = BACObjectProperty.EDataType.eCaoRelationFixedText;
+              userAttribute.DataType = BACObjectProperty.EDataType.kDTText;
               userAttribute.CAOTypeName = Definitions.sRhino_Text;
               if (userAttribute.Name == "")
               {
@@ -176,11 +177,11 @@ namespace BririTo
     /// </summary>
     public static BACObjectProperty.EDataType BACDataTypeFromRhinoDataType(string inRhinoParameterType)
     {
-      if (inRhinoParameterType == Definitions.sRhino_Text) { return BACObjectProperty.EDataType.eString; }
-      if (inRhinoParameterType == Definitions.sRhino_Unknown) { return BACObjectProperty.EDataType.eCaoRelationAttributedText; }
-      if (inRhinoParameterType == Definitions.sRhino_Integer) { return BACObjectProperty.EDataType.eInt; }
-      if (inRhinoParameterType == Definitions.sRhino_Boolean) { return BACObjectProperty.EDataType.eBool; }
-      if (inRhinoParameterType == Definitions.sRhino_Point) { return BACObjectProperty.EDataType.eCaoRelationFixedText; }
+      if (inRhinoParameterType == Definitions.sRhino_Text) { return BACObjectProperty.EDataType.kDTString; }
+      if (inRhinoParameterType == Definitions.sRhino_Unknown) { return BACObjectProperty.EDataType.kDTUndefined; }
+      if (inRhinoParameterType == Definitions.sRhino_Integer) { return BACObjectProperty.EDataType.kDTInteger; }
+      if (inRhinoParameterType == Definitions.sRhino_Boolean) { return BACObjectProperty.EDataType.kDTBoolean; }
+      if (inRhinoParameterType == Definitions.sRhino_Point) { return BACObjectProperty.EDataType.kDTText; }
       if (inRhinoParameterType == Definitions.sRhino_Number || // for temperature
           inRhinoParameterType == Definitions.sRhino_Length ||
           inRhinoParameterType == Definitions.sRhino_Area ||
@@ -191,9 +192,9 @@ namespace BririTo
           inRhinoParameterType == Definitions.sRhino_Percentage ||
           inRhinoParameterType == Definitions.sRhino_Currency)
       {
-        return BACObjectProperty.EDataType.eFloat;
+        return BACObjectProperty.EDataType.kDTNumerical;
       }
-      return BACObjectProperty.EDataType.eCaoRelationAttributedText;
+      return BACObjectProperty.EDataType.kDTUndefined;
 
     }
 
@@ -202,7 +203,7 @@ namespace BririTo
     /// between sessions. A display name uses the style name, with the Id appended when no real
     /// style name exists, so unnamed objects remain distinct.
     /// </summary>
-    public static string GetRhinoObjectName(RhinoObject inRhinoObject, bool isForFileName)
+    public static string GetRhinoObjectName(RhinoObject inRhinoObject, bool isForFileName = false)
     {
       string objectName = "";
       objectName = inRhinoObject.Name;
@@ -226,28 +227,28 @@ namespace BririTo
     public static EldeVex GetRhinoLanguage()
     {
       // get the current culture info
-      CultureInfo ci = new CultureInfo(ApplicationSettings.AppearanceSettings.LanguageIdentifier);
+      CultureInfo ci = new CultureInfo(Rhino.ApplicationSettings.AppearanceSettings.LanguageIdentifier);
 
       switch (ci.TwoLetterISOLanguageName)
       {
         case "en":
-          return EldeVex.English;
+          return EldeVex.kEn;
         case "fr":
-          return EldeVex.French;
+          return EldeVex.kFr;
         case "de":
-          return EldeVex.German;
+          return EldeVex.kDe;
         case "nl":
-          return EldeVex.Nedherlands;
+          return EldeVex.kNl;
         case "it":
-          return EldeVex.Italian;
+          return EldeVex.kIt;
         case "es":
-          return EldeVex.Spanish;
+          return EldeVex.kEs;
         case "pt":
-          return EldeVex.Portugese;
+          return EldeVex.kPt;
         case "pl":
-          return EldeVex.Polish;
+          return EldeVex.kPl;
         default:
-          return EldeVex.English;
+          return EldeVex.kEn;
       }
     }
 
@@ -436,9 +437,8 @@ namespace BririTo
         SetBacProperty(property, outRhinoObject);
       }
 
-      // This runs after the set loop over the same list, so each created property that maps to a
-      // user attribute is written and then deleted; its final state is the deleted one.
-      foreach (BACObjectCreation.Property property in inBacObject.CreatedProperties)
+      // Properties the catalogue removed are deleted from the object.
+      foreach (BACObjectCreation.Property property in inBacObject.RemovedProperties)
       {
         RemoveBacProperty(property, outRhinoObject);
       }
@@ -722,7 +722,7 @@ namespace BririTo
             // Restore other rhino objects
             Rhino.DocObjects.ObjectEnumeratorSettings settings = new Rhino.DocObjects.ObjectEnumeratorSettings();
             settings.HiddenObjects = true;
-            Rhino.DocObjects.RhinoObject[] rhinoObjects = RhinoDoc.ActiveDoc.Objects.GetObjectList(settings);
+            Rhino.DocObjects.RhinoObject[] rhinoObjects = RhinoDoc.ActiveDoc.Objects.GetObjectList(settings).ToArray();
             foreach (Rhino.DocObjects.RhinoObject rhinoObj in rhinoObjects)
             {
               rhinoObj.Select(false);

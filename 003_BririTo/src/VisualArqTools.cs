@@ -110,13 +110,13 @@ namespace BririTo
       switch (inParameterType)
       {
         case ParameterType.Text:
-          lDataType = BACObjectProperty.EDataType.String;
+          lDataType = BACObjectProperty.EDataType.kDTString;
           break;
         case ParameterType.Integer:
-          lDataType = BACObjectProperty.EDataType.Int;
+          lDataType = BACObjectProperty.EDataType.kDTInteger;
           break;
         case ParameterType.Number:
-          lDataType = BACObjectProperty.EDataType.Double;
+          lDataType = BACObjectProperty.EDataType.kDTNumerical;
           break;
         // All measured and scaled kinds are stored as doubles; the VisualARQ kind survives only in
         // the CAO type name.
@@ -127,19 +127,19 @@ namespace BririTo
         case ParameterType.Scale:
         case ParameterType.Ratio:
         case ParameterType.Percentage:
-          lDataType = BACObjectProperty.EDataType.Double;
+          lDataType = BACObjectProperty.EDataType.kDTNumerical;
           break;
         case ParameterType.Boolean:
-          lDataType = BACObjectProperty.EDataType.Bool; 
+          lDataType = BACObjectProperty.EDataType.kDTBoolean; 
           break;
         case ParameterType.Currency:
-          lDataType = BACObjectProperty.EDataType.Double; 
+          lDataType = BACObjectProperty.EDataType.kDTNumerical; 
           break;
         case ParameterType.Point:
-          lDataType = BACObjectProperty.EDataType.Point;
+          lDataType = BACObjectProperty.EDataType.kDTText;
           break;
         default:
-          lDataType = BACObjectProperty.EDataType.Unknown;
+          lDataType = BACObjectProperty.EDataType.kDTUndefined;
           break;
 
       }

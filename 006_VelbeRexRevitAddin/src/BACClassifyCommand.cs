@@ -1,7 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using VelbeRex.Addin;
 using VelbeRex.Revit.Addin.Tools.Auxiliary;
 using System;
 using System.Collections.Generic;

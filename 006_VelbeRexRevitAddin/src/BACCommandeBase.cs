@@ -138,7 +138,7 @@ namespace VelbeRex.Revit.Addin
     /// Turns the current selection into objects; elements that make no object are always skipped,
     /// and non-VelbeRex ones only when filtering.
     /// </summary>
-    public static List<BaseRevitObject> GetCurrentSelection(UIDocument uiDoc, bool filterOnlyBacObjects)
+    public static List<BaseRevitObject> GetCurrentSelection(UIDocument uiDoc, bool filterOnlyBacObjects = false)
     {
       List<BaseRevitObject> objs = new List<BaseRevitObject>();
       ICollection<ElementId> elems = uiDoc.Selection.GetElementIds();

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using VelbeRex.Revit.Addin.Tools;
 using Autodesk.Revit.UI;
-using VelbeRex.Revit.Addin.Duplicate;
 
 namespace VelbeRex.Revit.Addin
 {

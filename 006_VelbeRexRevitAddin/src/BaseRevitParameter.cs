@@ -55,22 +55,22 @@ namespace VelbeRex.Revit.Addin
             this.VelbeRexProperty.CAOParameterLocalisedGroupName = LabelUtils.GetLabelFor(inRvtDefinition.ParameterGroup);
         }
 
-        protected VelbeRex.Common.BACObjectProperty.EDataType RvtToBACDataType(StorageType inRvtStorageType)
+        protected VelbeRex.BACObjectProperty.EDataType RvtToBACDataType(StorageType inRvtStorageType)
         {
             if (inRvtStorageType == StorageType.Double)
             {
-                return VelbeRex.Common.BACObjectProperty.EDataType.Double;
+                return VelbeRex.BACObjectProperty.EDataType.kDTNumerical;
             }
             else if (inRvtStorageType == StorageType.Integer)
             {
-                return VelbeRex.Common.BACObjectProperty.EDataType.String;
+                return VelbeRex.BACObjectProperty.EDataType.kDTInteger;
             }
             else if (inRvtStorageType == StorageType.String)
             {
-                return VelbeRex.Common.BACObjectProperty.EDataType.Integer;
+                return VelbeRex.BACObjectProperty.EDataType.kDTString;
             }
 
-            return VelbeRex.Common.BACObjectProperty.EDataType.Undefined;
+            return VelbeRex.BACObjectProperty.EDataType.kDTUndefined;
         }
 
         // pointer to the associated revit object
@@ -81,7 +81,7 @@ namespace VelbeRex.Revit.Addin
 
         // velberex info
         //
-        public BACObject.BACObjectProperty VelbeRexProperty { get; set; }
+        public VelbeRex.BACObjectProperty VelbeRexProperty { get; set; }
 
         // Revit info
         //
@@ -90,10 +90,13 @@ namespace VelbeRex.Revit.Addin
 
         public ElementId RvtId { get; set; }
 
+        // the wrapped Revit parameter: a Parameter, or a FamilyParameter in a family document
+        public virtual object FamilyParameter { get { return null; } }
+
         /// <summary>
         /// Maps a catalogue value onto this parameter; a null value is treated as empty.
         /// </summary>
-        public void SetValue(VelbeRex.Common.BACObjectCreation.Property inVelbeRexProperty, FamilyType inFamilyType, bool forceValue = false)
+        public void SetValue(VelbeRex.BACObjectCreation.Property inVelbeRexProperty, FamilyType inFamilyType, bool forceValue = false)
         {
             string lValue = "";
             if (inVelbeRexProperty.Value != null)
@@ -116,15 +119,15 @@ namespace VelbeRex.Revit.Addin
             string lStringValue = "";
             switch (inVelbeRexProperty.DataType)
             {
-                case VelbeRex.Common.BACObjectProperty.EDataType.Double:
+                case VelbeRex.BACObjectProperty.EDataType.kDTNumerical:
                     // ensure decimal separator is '.'
                     lValue = lValue.Replace(',', '.');
                     lStringValue = lValue;
                     break;
-                case VelbeRex.Common.BACObjectProperty.EDataType.String:
+                case VelbeRex.BACObjectProperty.EDataType.kDTString:
                     lStringValue = lValue;
                     break;
-                case VelbeRex.Common.BACObjectProperty.EDataType.Boolean:
+                case VelbeRex.BACObjectProperty.EDataType.kDTBoolean:
                     // Booleans become "1" for any case of "true" and "0" otherwise, including null
                     // or empty values.
                     if (string.Compare(inVelbeRexProperty.Value, "true", true) == 0)

@@ -1,5 +1,4 @@
-using JALRAVOObjectCreation;
-using VelbeRex.Revit.Common;
+using static VelbeRex.BACObjectCreation;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using System;

@@ -47,21 +47,21 @@ namespace VelbeRex.Revit.Addin
                 switch (mRevitLanguageCode)
                 {
                     case "en":
-                        return EldeVex.En;
+                        return EldeVex.kEn;
                     case "it":
-                        return EldeVex.It;
+                        return EldeVex.kIt;
                     case "de":
-                        return EldeVex.De;
+                        return EldeVex.kDe;
                     case "es":
-                        return EldeVex.Es;
+                        return EldeVex.kEs;
                     case "nl":
-                        return EldeVex.NL;
+                        return EldeVex.kNl;
                     case "pt":
-                        return EldeVex.Pt;
+                        return EldeVex.kPt;
                     case "pl":
-                        return EldeVex.Pl;
+                        return EldeVex.kPl;
                     default:
-                        return EldeVex.Fr;
+                        return EldeVex.kFr;
                 }
             }
         }
@@ -78,22 +78,22 @@ namespace VelbeRex.Revit.Addin
 
             switch (CurrentLanguage)
             {
-                case EldeVex.En:
+                case EldeVex.kEn:
                     lLang = "ENU";
                     break;
-                case EldeVex.Es:
+                case EldeVex.kEs:
                     lLang = "ESP";
                     break;
-                case EldeVex.Fr:
+                case EldeVex.kFr:
                     lLang = "FRA";
                     break;
-                case EldeVex.It:
+                case EldeVex.kIt:
                     lLang = "ITA";
                     break;
-                case EldeVex.De:
+                case EldeVex.kDe:
                     lLang = "DEU";
                     break;
-                case EldeVex.Pt:
+                case EldeVex.kPt:
                     lLang = "PTB";
                     break;
                 default:
@@ -285,14 +285,13 @@ namespace VelbeRex.Revit.Addin
                 Properties.Settings.Default.EnableAllFamilySystemForUpload = false;
             }
 
-            // Dutch is mapped to a code below but has no entry here, so GetCurrentLanguage returns
-            // null for it.
             mLanguages.Add(new Language("fr", "Français"));
             mLanguages.Add(new Language("en", "English"));
             mLanguages.Add(new Language("it", "Italiano"));
             mLanguages.Add(new Language("es", "Español"));
             mLanguages.Add(new Language("de", "Deutsch"));
             mLanguages.Add(new Language("pt", "Português"));
+            mLanguages.Add(new Language("nl", "Nederlands"));
 
             switch (lang)
             {

@@ -13,9 +13,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Microsoft.Win32;
 using RennoTor;
-using VelbeRex.Revit.Addin.BACDocuments;
 
-using ExternalApplication = VelbeRex.Revit.Mgr.ExternalApplication;
 
 
 namespace VelbeRex.Revit.Addin
@@ -431,7 +429,7 @@ namespace VelbeRex.Revit.Addin
                                     // Skipped when the same Revit parameter or a property with the
                                     // configured GUID is already in the list, so global parameters
                                     // are not duplicated.
-                                    if (lstParams.Find(x => x.FamilyParameter == parameter || x.VelbeRexProperty.Id == globalCustomParam.mGuid) == null)
+                                    if (lstParams.Find(x => x.FamilyParameter == parameter || x.VelbeRexProperty.MappingKey == globalCustomParam.mGuid) == null)
                                     {
                                         bool bIsInstance = false;
                                         BindingMap bindingMap = RvtDocument.ParameterBindings;
@@ -450,7 +448,7 @@ namespace VelbeRex.Revit.Addin
                                 //FAMILY PARAM
                                 else
                                 {
-                                    if (lstParams.Find(x => x.FamilyParameter == parameter || x.VelbeRexProperty.Id == globalCustomParam.mGuid) == null)
+                                    if (lstParams.Find(x => x.FamilyParameter == parameter || x.VelbeRexProperty.MappingKey == globalCustomParam.mGuid) == null)
                                     {
                                         bool bIsInstance = false;
                                         BindingMap bindingMap = RvtDocument.ParameterBindings;
@@ -1149,7 +1147,7 @@ namespace VelbeRex.Revit.Addin
 
                             // Placement is posted only after the transaction commits, since Revit
                             // runs the request after the command returns.
-                            if (newElementType != null && inRvtUIDocument.CanPlaceElementType(newElementType) && inDownloadType != BACCallback.DownloadType.OnlyRevitType)
+                            if (newElementType != null && inRvtUIDocument.CanPlaceElementType(newElementType) && inDownloadType != BACCallback.DownloadType.kQuickDownload)
                             {
                                 // PUT FIRST TYPE IN ELEMENT PLACEMENT
                                 inRvtUIDocument.PostRequestForElementTypePlacement(newElementType);
@@ -1157,7 +1155,7 @@ namespace VelbeRex.Revit.Addin
                         }
                         else
                         {
-                            if (elementTypeToPlace != null && inRvtUIDocument.CanPlaceElementType(elementTypeToPlace) && inDownloadType != BACCallback.DownloadType.OnlyRevitType)
+                            if (elementTypeToPlace != null && inRvtUIDocument.CanPlaceElementType(elementTypeToPlace) && inDownloadType != BACCallback.DownloadType.kQuickDownload)
                             {
                                 // PUT FIRST TYPE IN ELEMENT PLACEMENT
                                 inRvtUIDocument.PostRequestForElementTypePlacement(elementTypeToPlace);
@@ -1175,7 +1173,7 @@ namespace VelbeRex.Revit.Addin
             }
             catch (Exception x)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.ERROR, "Error in DefaultSystemFamilyRevitObject.AddToDocument : " + x.Message);
+                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "Error in DefaultSystemFamilyRevitObject.AddToDocument : " + x.Message);
                 return false;
             }
         }

@@ -184,7 +184,7 @@ namespace VelbeRex.Revit.Addin
 			mPreferences = new VelbeRex.Revit.Addin.Drafter.DrafterPreferences();
 			mPreferences.ReadPreferences();
 			sControlledApp = application;
-			// Must precede the BUF window below, which reads sBacEngineMgr and sConfig.
+			// Must precede the BUF window below, which reads sConfig.
 			GlobalApplication.Init(application); // bac classes initialisation
 			application.CreateRibbonTab(sTabName); // create the tab
 			this.CreateRibbon(application); // fill ribbon buttons
@@ -225,7 +225,7 @@ namespace VelbeRex.Revit.Addin
 			Autodesk.Revit.UI.ExternalEvent ThisSharedBUFExtEvtJobProcessExec = Autodesk.Revit.UI.ExternalEvent.Create(new VelbeRex.Revit.Addin.RevitBUF.BUFWindowEventHandler());
 			// Created once and hidden; its jobs go through the external event because Revit API
 			// calls from a modeless window must be marshalled back to Revit.
-			mWindowBUF = new VelbeRex.Revit.Addin.RevitBUF.MainPanel(GlobalApplication.sBacEngineMgr.DeveloperTools, GlobalApplication.sConfig.GetCurrentLanguage().mCode, ThisSharedBUFExtEvtJobProcessExec);
+			mWindowBUF = new VelbeRex.Revit.Addin.RevitBUF.MainPanel(GlobalApplication.sBacEngineMgr?.DeveloperTools, GlobalApplication.sConfig.GetCurrentLanguage().mCode, ThisSharedBUFExtEvtJobProcessExec);
 			mWindowBUF.Hide();
 
 			// Return status ok
@@ -1044,7 +1044,7 @@ namespace VelbeRex.Revit.Addin
 				if (GlobalApplication.sBacEngineMgr != null)
 				{
 					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("BACEngineIsReady");
-					GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.info, "InitUITask.Execute 1");
+					GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "InitUITask.Execute 1");
 				}
 				// Set before the states below, so the Modify-tab buttons can enable on the next
 				// refresh.
@@ -1101,7 +1101,7 @@ namespace VelbeRex.Revit.Addin
 
 				if(GlobalApplication.sBacEngineMgr != null)
 				{
-					GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.info, "InitUITask.Execute 2");
+					GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "InitUITask.Execute 2");
 				}
 				GlobalApplication.UpdateUITaskWorkarround lUpdateCommandState = new GlobalApplication.UpdateUITaskWorkarround(null, true);
 				// Forces an immediate refresh of command states instead of waiting for the next

@@ -5,7 +5,6 @@ using System.Windows;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
-using VelbeRex.Common.Licence;
 using System.Windows.Media;
 using System.Threading.Tasks;
 using System.Media;
@@ -14,7 +13,6 @@ using System.Diagnostics;
 using VelbeRex.Revit.Addin;
 using RennoTor;
 using System.Runtime;
-using SharedTorveLor.Logging;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -22,13 +20,11 @@ using System.Net.WebSockets;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Mechanical;
-using SharedTorveLor.RevitObjects;
 using Color = System.Drawing.Color;
 using SharedTorveLor;
 using System.Windows.Interop;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Media.Animation;
-using ExternalApplicationApi;
 using Autodesk.Windows;
 
 namespace VelbeRex.Revit.Addin

@@ -1,5 +1,4 @@
-using VelbeRex.Revit.Common;
-using JALRAVOObjectCreation;
+using static VelbeRex.BACObjectCreation;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using System;

@@ -224,7 +224,7 @@ namespace VelbeRex.Revit.Addin
             }
             catch (Exception exc)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.ERROR,
+                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError,
                     "Error in FillPatternRevitObject.AddToDocument : " + exc.Message);
                 return false;
             }

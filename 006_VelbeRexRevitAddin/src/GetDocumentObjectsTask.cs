@@ -371,7 +371,7 @@ namespace VelbeRex.Revit.Addin
             }
             catch (Exception e)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.Error, "GetDocumentObjectsTask.Execute : " + e.Message);
+                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "GetDocumentObjectsTask.Execute : " + e.Message);
             }
 
             // Done is reached on every path, so the client always gets an answer.

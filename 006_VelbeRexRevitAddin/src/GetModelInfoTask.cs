@@ -108,7 +108,7 @@ namespace VelbeRex.Revit.Addin
                     errorMsg += "\r\n";
                     errorMsg += exceptionMgr.ToString("");
 
-                    GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.Error, "GetModelInfoTask : " + errorMsg);
+                    GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "GetModelInfoTask : " + errorMsg);
                 }
             }
             if (mSignal != null)
@@ -117,7 +117,7 @@ namespace VelbeRex.Revit.Addin
 
         public override string Id() { return mId; }
 
-        public override string Name() { return RennoTor.Resources.TaskGetObjectPropertiesAndVariantName; }
+        public override string Name() { return RennoTor.Resources.TaskGetModelInfoName; }
 
         public override void OnFailure(string msg)
         {

@@ -4,7 +4,6 @@ using System.Reflection;
 
 using Autodesk.Revit.UI;
 
-using VelbeRex.Revit.Tools;
 
 namespace VelbeRex.Revit.Addin
 {
@@ -55,7 +54,7 @@ namespace VelbeRex.Revit.Addin
                     {
                         // If obj is null, no preview is attempted, so this handler only runs with
                         // a non-null object.
-                        GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.Warning, "Cannot get preview for object " + obj.Name);
+                        GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kWarning, "Cannot get preview for object " + obj.Name);
                     }
 
                     // An empty preview falls back to the default picture shipped in the resources
@@ -73,7 +72,7 @@ namespace VelbeRex.Revit.Addin
                     if (obj != null)
                         obj.FillUboModelInfos(objInfo, mSignal);
                     else
-                        GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.Error, "GetObjectModelTask : cannot find revit object from id");
+                        GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "GetObjectModelTask : cannot find revit object from id");
                 }
                 catch (Exception e)
                 {

@@ -86,7 +86,7 @@ namespace VelbeRex.Revit.Addin
                     }
                     stopWatch.Stop();
                     long perfTime = stopWatch.ElapsedMilliseconds;
-                    GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.Verbose, String.Format("GetObjectPropertiesAndVariantsTask : object {0} ({1} - {2}) takes {3} milliseconds", objectName, objInfo.CAOId, objectCategoryName, perfTime.ToString()));
+                    GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, String.Format("GetObjectPropertiesAndVariantsTask : object {0} ({1} - {2}) takes {3} milliseconds", objectName, objInfo.CAOId, objectCategoryName, perfTime.ToString()));
                 }
 
                 if (exceptionMgr.HasExceptions)
@@ -95,7 +95,7 @@ namespace VelbeRex.Revit.Addin
                     errorMsg += "\r\n";
                     errorMsg += exceptionMgr.ToString("");
 
-                    GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.Error, "GetObjectPropertiesAndVariantsTask : " + errorMsg); //We don't alert the user since the task is send on each selection change and may raise often the message alert : this kind of error needs at least a debug message.
+                    GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "GetObjectPropertiesAndVariantsTask : " + errorMsg); //We don't alert the user since the task is send on each selection change and may raise often the message alert : this kind of error needs at least a debug message.
                 }
             }
             if (mSignal != null)
@@ -108,13 +108,13 @@ namespace VelbeRex.Revit.Addin
         private BACObjectProperty.EDataType RevitToBACDataType(StorageType inST)
         {
             if (inST == StorageType.String)
-                return BACObjectProperty.EDataType.kString;
+                return BACObjectProperty.EDataType.kDTString;
             else if (inST == StorageType.Integer)
-                return BACObjectProperty.EDataType.kInteger;
+                return BACObjectProperty.EDataType.kDTInteger;
             else if (inST == StorageType.Double)
-                return BACObjectProperty.EDataType.kDouble;
+                return BACObjectProperty.EDataType.kDTNumerical;
             else
-                return BACObjectProperty.EDataType.kNone;
+                return BACObjectProperty.EDataType.kDTUndefined;
         }
     }
 }

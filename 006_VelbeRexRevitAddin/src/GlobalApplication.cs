@@ -23,13 +23,11 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI.Events;
 
 using Autodesk.Windows;
-using VelbeRex.Revit.Addin.AutodeskDownloader;
 using System.Windows.Controls;
 using Microsoft.WindowsAPICodePack;
 using Microsoft.WindowsAPICodePack.Shell;
 using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using TorveLor;
 using Newtonsoft.Json;
 
 
@@ -58,6 +56,15 @@ namespace VelbeRex.Revit.Addin
         }
 
         public static RevitDocumentManager sDocManager = null;
+
+        // Global parameters a system family reports when it holds them, matched by English name
+        // (and GUID for shared ones); none are configured, so the list stays empty.
+        public class VelbeRexParam
+        {
+            public string mNameEN;
+            public string mGuid;
+        }
+        public static List<VelbeRexParam> sVelbeRexRevitParameters = new List<VelbeRexParam>();
 
         private static BacEngineCallback sBacEngineCallback = new BacEngineCallback();
         public static TortaVan sBacEngineMgr = null;
@@ -101,7 +108,7 @@ namespace VelbeRex.Revit.Addin
             sBacEngineMgr.CaoConfiguration.AddSupportedFileDefinition("*.ifc", "IFC File", true, true);
             sBacEngineMgr.CaoConfiguration.AddSupportedFileDefinition("*.obj", "Obj File", false, true);
 
-            sBacEngineMgr.DeveloperTools.LogPrecision = VelbeRex.BACDeveloperTools.eLogPrecision.Error;
+            sBacEngineMgr.DeveloperTools.LogPrecision = VelbeRex.BACDeveloperTools.eLogPrecision.kStandard;
             System.Threading.Thread initAPIConfiguration = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(ThreadWorks));
             initAPIConfiguration.Start();
 
@@ -153,7 +160,7 @@ namespace VelbeRex.Revit.Addin
                 public override void Execute(UIApplication uiApp)
                 {
                     if (sBacEngineMgr != null)
-                        sBacEngineMgr.DeveloperTools.AddLogEntry(VelbeRex.BACDeveloperTools.eLogEntry.Cao, "UpdateUITaskWorkarround.Execute 1");
+                        sBacEngineMgr.DeveloperTools.AddLogEntry(VelbeRex.BACDeveloperTools.eLogEntry.kMessage, "UpdateUITaskWorkarround.Execute 1");
 
                     if (uiApp.ActiveUIDocument != null 
                         && uiApp.ActiveUIDocument.ActiveView != null)

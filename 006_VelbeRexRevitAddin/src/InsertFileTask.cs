@@ -3,13 +3,10 @@ using System.Diagnostics;
 using System.Windows;
 using System.Collections.Generic;
 
-using BACManWinForm;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
-using VelbeRex.Revit.Tools;
-using VelbeRex.Revit.Tools.Helper;
 using Autodesk.Internal.InfoCenter;
 using Autodesk.Revit.DB;
 using Autodesk.Windows;
@@ -66,7 +63,7 @@ namespace VelbeRex.Revit.Addin
             GenerateExportTools generateExportTools = null;
             // The export tools are created only for exports; every later use is guarded by the
             // same type check.
-            if (mSignal.Type == BACCallback.DownloadType.Export)
+            if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
                 generateExportTools = new GenerateExportTools();
 
             // Workaround to fix the shared parameters lookup issue.
@@ -84,9 +81,9 @@ namespace VelbeRex.Revit.Addin
                     bool ghostFlag = true;
                     // Exported objects are created without the ghost flag; every other download
                     // type keeps it on.
-                    if (mSignal.Type == BACCallback.DownloadType.Export)
+                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
                         ghostFlag = false;
-                    if (mSignal.Type == BACCallback.DownloadType.Export)
+                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
                     {
                         generateExportTools.mDontAllowQuit = false;
                         if (objCreation.CustomData.FindCustomData("DontAllowQuit") != null &&
@@ -106,7 +103,7 @@ namespace VelbeRex.Revit.Addin
                         obj.VelbeRexRevision = objCreation.BACRevision;
                         obj.VelbeRexModelId = objCreation.BACModelId;
 
-                        if (mSignal.Type == BACCallback.DownloadType.Export)
+                        if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
                         {
                             try
                             {
@@ -141,9 +138,9 @@ namespace VelbeRex.Revit.Addin
 
                         if (SmartDownload.Apply(uiApp.Application, obj, objCreation, mSignal.Type, generateExportTools, sharedParamFilePath, sharedParamFileTempPath, true, false))
                         {
-                            if (mSignal.Type == BACCallback.DownloadType.Standard)
+                            if (mSignal.Type == BACCallback.DownloadType.kDataDownload)
                                 DisplayUserBaloonMsg(String.Format(RennoTor.Resources.UserMsgBACTransfertDone, RennoTor.Resources.DownloadDataCommandName));
-                            else if (!String.IsNullOrWhiteSpace(objCreation.CaoID) && mSignal.Type != BACCallback.DownloadType.Update)//An executing command of update, never return any cao id to apply on the family, and should not display any message
+                            else if (!String.IsNullOrWhiteSpace(objCreation.CaoID) && mSignal.Type != BACCallback.DownloadType.kObjectUpdate)//An executing command of update, never return any cao id to apply on the family, and should not display any message
                                 DisplayUserBaloonMsg(String.Format(RennoTor.Resources.UserMsgBACTransfertDone, RennoTor.Resources.UpdateObjectCommandName));
                         }
                     }
@@ -152,14 +149,14 @@ namespace VelbeRex.Revit.Addin
                 {
                     // During an export a modal message box would block Revit, so the exception is
                     // rethrown instead; this ends the loop after the finally block has run.
-                    if (mSignal.Type == BACCallback.DownloadType.Export)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
+                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
                         throw;
                     MessageBox.Show(ex.Message, RennoTor.Resources.VelbeRexName);
                 }
 
                 catch (Exception e)
                 {
-                    if (mSignal.Type == BACCallback.DownloadType.Export)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
+                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
                         throw;
                     MessageBox.Show(e.Message, RennoTor.Resources.VelbeRexName);
                 }
@@ -167,7 +164,7 @@ namespace VelbeRex.Revit.Addin
                 {
                     // For an export, the finished command is sent for every object, even one that
                     // failed; the arguments are filled only for the param format.
-                    if (mSignal.Type == BACCallback.DownloadType.Export)
+                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
                     {
                         List<string> arguments = new List<string>();
                         if (r_exportFormatParam == "param")
@@ -182,7 +179,7 @@ namespace VelbeRex.Revit.Addin
                 }
             }
 
-            if (mSignal.Type == BACCallback.DownloadType.Export && generateExportTools != null)
+            if (mSignal.Type == BACCallback.DownloadType.kGenerateExport && generateExportTools != null)
             {
                 uiApp.Application.FailuresProcessing -= generateExportTools.TemporaryFailureProcessor;
                 uiApp.DialogBoxShowing -= generateExportTools.TemporaryDialogBoxShowingManager;

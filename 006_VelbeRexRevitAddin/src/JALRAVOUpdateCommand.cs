@@ -10,7 +10,7 @@ namespace VelbeRex.Revit.Addin
 	/// when nothing is selected.
 	/// </summary>
 	[Transaction(TransactionMode.Manual)]
-	public class JALRAVOUpdateCommand : JALRAVOCommandeBase
+	public class BACUpdateCommand : BACCommandeBase
 	{
 		//--------------------------------------------------------------------------------
 		public override bool NeedSynchrone()
@@ -19,7 +19,7 @@ namespace VelbeRex.Revit.Addin
 		}
 
 		//--------------------------------------------------------------------------------
-		public class Availability : JALRAVOAvailabilityBase
+		public class Availability : BACAvailabilityBase
 		{
 			//--------------------------------------------------------------------------------
 			public override bool NeedSynchrone()
@@ -28,10 +28,10 @@ namespace VelbeRex.Revit.Addin
 			}
 
 			//--------------------------------------------------------------------------------
-			public override bool JALRAVOIsCommandAvailable(UIApplication a, CategorySet b)
+			public override bool BACIsCommandAvailable(UIApplication a, CategorySet b)
 			{
 				//No update in family context
-				if (a.ActiveUIDocument.Document.IsFamilyDocument)
+				if (a.ActiveUIDocument == null || a.ActiveUIDocument.Document.IsFamilyDocument)
 					return false;
 	
 				// Each guard fails closed, so the command stays disabled until the plugin is
@@ -75,7 +75,7 @@ namespace VelbeRex.Revit.Addin
 		}
 
 		//--------------------------------------------------------------------------------
-		public override Result JALRAVOExecute(Autodesk.Revit.UI.UIApplication uiApp)
+		public override Result BACExecute(Autodesk.Revit.UI.UIApplication uiApp)
 		{
 			Autodesk.Revit.UI.UIDocument uidoc = uiApp.ActiveUIDocument;
 			if (uidoc == null)
@@ -104,8 +104,8 @@ namespace VelbeRex.Revit.Addin
 
 			// The command name is registered before the engine call, apparently so the work that
 			// follows is grouped under "Update".
-			GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Update");
-			GlobalApplication.sJalravoEngineMgr.Update(RevitDocumentManager.GetDocumentId(uidoc.Document), idsToUpload.ToArray());
+			GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Update");
+			GlobalApplication.sBacEngineMgr.Update(RevitDocumentManager.GetDocumentId(uidoc.Document), idsToUpload.ToArray());
 	
 			return Result.Succeeded;
 		}

@@ -6,7 +6,7 @@ using newSDK;
 namespace VelbeRex.Revit.Addin
 {
 	[Transaction(TransactionMode.Manual)]
-	internal class JALRAVOUploadFolderCommand : JALRAVOCommandeBase
+	internal class BACUploadFolderCommand : BACCommandeBase
 	{
 		//--------------------------------------------------------------------------------
 		public override bool NeedSynchrone()
@@ -17,7 +17,7 @@ namespace VelbeRex.Revit.Addin
 		}
 
 		//--------------------------------------------------------------------------------
-		public class Availability : JALRAVOAvailabilityBase
+		public class Availability : BACAvailabilityBase
 		{
 			//--------------------------------------------------------------------------------
 			public override bool NeedSynchrone()
@@ -26,7 +26,7 @@ namespace VelbeRex.Revit.Addin
 			}
 
 			//--------------------------------------------------------------------------------
-			public override bool JALRAVOIsCommandAvailable(UIApplication a, CategorySet b)
+			public override bool BACIsCommandAvailable(UIApplication a, CategorySet b)
             {
                 if (ExternalApplication.sPluginInitialised == false)
                     return false;
@@ -43,12 +43,12 @@ namespace VelbeRex.Revit.Addin
         }
 
 		//--------------------------------------------------------------------------------
-		public override Result JALRAVOExecute(Autodesk.Revit.UI.UIApplication uiApp)
+		public override Result BACExecute(Autodesk.Revit.UI.UIApplication uiApp)
 		{
 			// The window is shown before it is started, and the same shared window serves both
 			// folder commands, differing only in mode.
 			ExternalApplication.mWindowBUF.Show();
-            ExternalApplication.mWindowBUF.StartBUF(ModeBUF.bufManager);
+            ExternalApplication.mWindowBUF.StartBUF(ModeBUF.OnlyRecursiveModels);
 			return Result.Succeeded;
 		}
 	}
@@ -58,7 +58,7 @@ namespace VelbeRex.Revit.Addin
 	/// enable flag, so being initialised, connected and online is enough.
 	/// </summary>
 	[Transaction(TransactionMode.Manual)]
-	internal class BACBUFUploadFolderCommand : JALRAVOCommandeBase
+	internal class BACBUFUploadFolderCommand : BACCommandeBase
 	{
 		//--------------------------------------------------------------------------------
 		public override bool NeedSynchrone()
@@ -66,7 +66,7 @@ namespace VelbeRex.Revit.Addin
 			return false;
 		}
 		//--------------------------------------------------------------------------------
-		public class Availability : JALRAVOAvailabilityBase
+		public class Availability : BACAvailabilityBase
 		{
 			//--------------------------------------------------------------------------------
 			public override bool NeedSynchrone()
@@ -75,7 +75,7 @@ namespace VelbeRex.Revit.Addin
 			}
 
 			//--------------------------------------------------------------------------------
-			public override bool JALRAVOIsCommandAvailable(UIApplication a, CategorySet b)
+			public override bool BACIsCommandAvailable(UIApplication a, CategorySet b)
             {
                 if (ExternalApplication.sPluginInitialised == false)
                     return false;
@@ -90,10 +90,10 @@ namespace VelbeRex.Revit.Addin
         }
 
 		//--------------------------------------------------------------------------------
-		public override Result JALRAVOExecute(Autodesk.Revit.UI.UIApplication uiApp)
+		public override Result BACExecute(Autodesk.Revit.UI.UIApplication uiApp)
 		{
 			ExternalApplication.mWindowBUF.Show();
-            ExternalApplication.mWindowBUF.StartBUF(ModeBUF.bufBuildingUploader);
+            ExternalApplication.mWindowBUF.StartBUF(ModeBUF.AllMediaFromStructuredFolders);
 			return Result.Succeeded;
 		}
 	}

@@ -9,7 +9,7 @@ using VelbeRex.Revit.Addin.Tools.Auxiliary;
 namespace VelbeRex.Revit.Addin
 {
 	[Transaction(TransactionMode.Manual)]
-	internal class JALRAVOUploadObjectCommand : JALRAVOCommandeBase
+	internal class BACUploadObjectCommand : BACCommandeBase
 	{
 		//--------------------------------------------------------------------------------
 		public override bool NeedSynchrone()
@@ -18,7 +18,7 @@ namespace VelbeRex.Revit.Addin
 		}
 
         //--------------------------------------------------------------------------------
-        public class Availability : JALRAVOAvailabilityBase
+        public class Availability : BACAvailabilityBase
         {
 			//--------------------------------------------------------------------------------
 			public override bool NeedSynchrone()
@@ -27,7 +27,7 @@ namespace VelbeRex.Revit.Addin
 			}
 
 			//--------------------------------------------------------------------------------
-			public override bool JALRAVOIsCommandAvailable(UIApplication a, CategorySet b)
+			public override bool BACIsCommandAvailable(UIApplication a, CategorySet b)
             {
                 if (ExternalApplication.sPluginInitialised == false)
                     return false;
@@ -83,7 +83,7 @@ namespace VelbeRex.Revit.Addin
         }
 
 		//--------------------------------------------------------------------------------
-		public override Result JALRAVOExecute(Autodesk.Revit.UI.UIApplication uiApp)
+		public override Result BACExecute(Autodesk.Revit.UI.UIApplication uiApp)
 		{	
 			Autodesk.Revit.UI.UIDocument uidoc = uiApp.ActiveUIDocument;
             // With no active document the user is asked to pick one; if that also gives nothing
@@ -113,8 +113,8 @@ namespace VelbeRex.Revit.Addin
 
 					List<string> idsToUpload = new List<string> {rvtO.RvtDefinitionId.ToString()};
 					
-					GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Upload");
-					GlobalApplication.sJalravoEngineMgr.Upload(RevitDocumentManager.GetDocumentId(uidoc.Document), idsToUpload.ToArray());
+					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upload");
+					GlobalApplication.sBacEngineMgr.Upload(RevitDocumentManager.GetDocumentId(uidoc.Document), idsToUpload.ToArray());
 				}
 			}
 			else
@@ -125,8 +125,8 @@ namespace VelbeRex.Revit.Addin
 					// The active view's element ids are written out first, and the empty id array
 					// then tells the engine to upload that view instead of a selection.
 					uidoc.CreateActiveViewIdsFile();
-					GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Upload");
-					GlobalApplication.sJalravoEngineMgr.Upload(RevitDocumentManager.GetDocumentId(uidoc.Document), new string[0]);
+					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upload");
+					GlobalApplication.sBacEngineMgr.Upload(RevitDocumentManager.GetDocumentId(uidoc.Document), new string[0]);
 				}
 				else
 				{
@@ -152,8 +152,8 @@ namespace VelbeRex.Revit.Addin
 					// If every selected object was filtered out, no upload is started at all.
 					if (idsToUpload.Count > 0)
 					{
-						GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Upload");
-						GlobalApplication.sJalravoEngineMgr.Upload(RevitDocumentManager.GetDocumentId(uidoc.Document), idsToUpload.ToArray());
+						GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upload");
+						GlobalApplication.sBacEngineMgr.Upload(RevitDocumentManager.GetDocumentId(uidoc.Document), idsToUpload.ToArray());
 					}
 				}
 			}

@@ -8,7 +8,7 @@ using VelbeRex.Revit.Addin.Tools.Auxiliary;
 namespace VelbeRex.Revit.Addin
 {
 	[Transaction(TransactionMode.Manual)]
-	public class JALRAVOUpstreamCommand : JALRAVOCommandeBase
+	public class BACUpstreamCommand : BACCommandeBase
 	{
 		//--------------------------------------------------------------------------------
 		public override bool NeedSynchrone()
@@ -17,7 +17,7 @@ namespace VelbeRex.Revit.Addin
 		}
 
 		//--------------------------------------------------------------------------------
-		public class Availability : JALRAVOAvailabilityBase
+		public class Availability : BACAvailabilityBase
 		{
 			//--------------------------------------------------------------------------------
 			public override bool NeedSynchrone()
@@ -26,7 +26,7 @@ namespace VelbeRex.Revit.Addin
 			}
 
 			//--------------------------------------------------------------------------------
-			public override bool JALRAVOIsCommandAvailable(UIApplication a, CategorySet b)
+			public override bool BACIsCommandAvailable(UIApplication a, CategorySet b)
             {
                 if (ExternalApplication.sPluginInitialised == false)
                     return false;
@@ -77,7 +77,7 @@ namespace VelbeRex.Revit.Addin
         }
 
 		//--------------------------------------------------------------------------------
-		public override Result JALRAVOExecute(Autodesk.Revit.UI.UIApplication uiApp)
+		public override Result BACExecute(Autodesk.Revit.UI.UIApplication uiApp)
 		{
 			UIDocument uidoc = uiApp.ActiveUIDocument;
             if (uidoc == null)
@@ -95,8 +95,8 @@ namespace VelbeRex.Revit.Addin
 				{
 					List<string> idsToUpload = new List<string> {rvtO.RvtDefinitionId.ToString()};
 
-					GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
-					GlobalApplication.sJalravoEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), idsToUpload.ToArray());
+					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
+					GlobalApplication.sBacEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), idsToUpload.ToArray());
 				}
 			}
 			else
@@ -106,10 +106,10 @@ namespace VelbeRex.Revit.Addin
 				List<BaseRevitObject> rvtObjs = GetCurrentSelection(uidoc, true);
 				if (rvtObjs.Count == 0)
 				{
-					GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
+					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
 					// An empty id array asks the engine to push upstream for the whole document
 					// instead of a selection.
-					GlobalApplication.sJalravoEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), new string[0]);
+					GlobalApplication.sBacEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), new string[0]);
 				}
 				else
 				{
@@ -120,8 +120,8 @@ namespace VelbeRex.Revit.Addin
 							jalravoIds.Add(rvtO.RvtDefinitionId);
 					}
 
-					GlobalApplication.sJalravoEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
-					GlobalApplication.sJalravoEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), jalravoIds.ToArray());
+					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
+					GlobalApplication.sBacEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), jalravoIds.ToArray());
 				}
 			}
 

@@ -223,7 +223,7 @@ namespace VelbeRex.Revit.Addin
             }
             catch (Exception exc)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.ERROR,
+                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError,
                     "Error in LineStyleRevitObject.AddToDocument : " + exc.Message);
                 return false;
             }

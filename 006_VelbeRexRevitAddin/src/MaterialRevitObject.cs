@@ -63,79 +63,79 @@ namespace VelbeRex.Revit.Addin
                     var rvtRayleighDamping = element.get_Parameter(BuiltInParameter.STRUCTURAL_MATERIAL_KEY_RAYLEIGH_DAMP);
                     if (rvtRayleighDamping != null)
                     {
-                        SystemFamilyRevitParameter revStructuRayleighDamping = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtRayleighDamping);
+                        SystemFamilyRevitParameter revStructuRayleighDamping = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtRayleighDamping, false, this);
                         mRevitParameters.Add(revStructuRayleighDamping);
                     }
                     var rvtDensity= element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_STRUCTURAL_DENSITY);
                     if (rvtDensity != null)
                     {
-                        SystemFamilyRevitParameter revStructuDensity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDensity);
+                        SystemFamilyRevitParameter revStructuDensity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDensity, false, this);
                         mRevitParameters.Add(revStructuDensity);
                     }
                     var rvtYoungModulus = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_YOUNG_MODULUS_X);
                     if (rvtYoungModulus != null)
                     {
-                        SystemFamilyRevitParameter revStructuYoungModulus = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtYoungModulus);
+                        SystemFamilyRevitParameter revStructuYoungModulus = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtYoungModulus, false, this);
                         mRevitParameters.Add(revStructuYoungModulus);
                     }
                     var rvtPoisson= element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_POISSON_X);
                     if (rvtPoisson != null)
                     {
-                        SystemFamilyRevitParameter revStructuPoisson = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtPoisson);
+                        SystemFamilyRevitParameter revStructuPoisson = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtPoisson, false, this);
                         mRevitParameters.Add(revStructuPoisson);
                     }
                     var rvtShearModulus= element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_SHEAR_MODULUS_XY);
                     if (rvtShearModulus != null)
                     {
-                        SystemFamilyRevitParameter revStructuShearModulus = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtShearModulus);
+                        SystemFamilyRevitParameter revStructuShearModulus = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtShearModulus, false, this);
                         mRevitParameters.Add(revStructuShearModulus);
                     }
                     var rvtFriction = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_FRICTION_COEFF);
                     if (rvtFriction != null)
                     {
-                        SystemFamilyRevitParameter revStructuFriction = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtFriction);
+                        SystemFamilyRevitParameter revStructuFriction = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtFriction, false, this);
                         mRevitParameters.Add(revStructuFriction);
                     }
                     var rvtThermalExpansion = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_THERMAL_CONDUCTIVITY);
                     if (rvtThermalExpansion != null)
                     {
-                        SystemFamilyRevitParameter revStructuThermalConductivity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtThermalExpansion);
+                        SystemFamilyRevitParameter revStructuThermalConductivity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtThermalExpansion, false, this);
                         mRevitParameters.Add(revStructuThermalConductivity);
                     }
                     var rvtSpecificHeat = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_SPECIFIC_HEAT_CAPACITY);
                     if (rvtSpecificHeat != null)
                     {
-                        SystemFamilyRevitParameter revStructuSpecificHeatCapacity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtSpecificHeat);
+                        SystemFamilyRevitParameter revStructuSpecificHeatCapacity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtSpecificHeat, false, this);
                         mRevitParameters.Add(revStructuSpecificHeatCapacity);
                     }
                     var rvtThermalExpansion_model = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_THERMAL_EXPANSION_X);
                     if (rvtThermalExpansion_model != null)
                     {
-                        SystemFamilyRevitParameter revStructuThermalExpansion = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtThermalExpansion_model);
+                        SystemFamilyRevitParameter revStructuThermalExpansion = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtThermalExpansion_model, false, this);
                         mRevitParameters.Add(revStructuThermalExpansion);
                     }
                     var rvtResistivity = element.get_Parameter(BuiltInParameter.STRUCTURAL_MATERIAL_RESISTIVITY);
                     if (rvtResistivity != null)
                     {
-                        SystemFamilyRevitParameter revStructuResistivity= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtResistivity);
+                        SystemFamilyRevitParameter revStructuResistivity= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtResistivity, false, this);
                         mRevitParameters.Add(revStructuResistivity);
                     }
                     var rvtCritTemp = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_CRIT_TEMP);
                     if (rvtCritTemp != null)
                     {
-                        SystemFamilyRevitParameter revStructuCriticalTemp= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtCritTemp);
+                        SystemFamilyRevitParameter revStructuCriticalTemp= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtCritTemp, false, this);
                         mRevitParameters.Add(revStructuCriticalTemp);
                     }
                     var rvtGrossBearingCapacity = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_GROSS_BEARING_CAPACITY);
                     if (rvtGrossBearingCapacity != null)
                     {
-                        SystemFamilyRevitParameter revStructuGrossBearingCapacity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtGrossBearingCapacity);
+                        SystemFamilyRevitParameter revStructuGrossBearingCapacity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtGrossBearingCapacity, false, this);
                         mRevitParameters.Add(revStructuGrossBearingCapacity);
                     }
                     var rvtAxialCoefficient = element.get_Parameter(BuiltInParameter.STRUCTURAL_COEFF_MODULUS_OF_SUBGRADE_REACTION_SPECIFIC);
                     if (rvtAxialCoefficient != null)
                     {
-                        SystemFamilyRevitParameter revStructuAxialCoefficient = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtAxialCoefficient);
+                        SystemFamilyRevitParameter revStructuAxialCoefficient = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtAxialCoefficient, false, this);
                         mRevitParameters.Add(revStructuAxialCoefficient);
                     }
 
@@ -154,7 +154,7 @@ namespace VelbeRex.Revit.Addin
                     var rvtFuseResistanceMaterial = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_DERATING_FACTOR_OF_REINFORCING_FABRIC);
                     if (rvtFuseResistanceMaterial != null)
                     {
-                        SystemFamilyRevitParameter revThermalFuseResistanceMaterial = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtFuseResistanceMaterial);
+                        SystemFamilyRevitParameter revThermalFuseResistanceMaterial = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtFuseResistanceMaterial, false, this);
                         mRevitParameters.Add(revThermalFuseResistanceMaterial);
                     }
                     // Thermal conductivity is read here from the thermal asset, in addition to the
@@ -162,31 +162,31 @@ namespace VelbeRex.Revit.Addin
                     var rvtTransparency = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_THERMAL_CONDUCTIVITY);
                     if (rvtTransparency != null)
                     {
-                        SystemFamilyRevitParameter revThermalTransparency = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtTransparency);
+                        SystemFamilyRevitParameter revThermalTransparency = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtTransparency, false, this);
                         mRevitParameters.Add(revThermalTransparency);
                     }
                     var rvtHeatTransfer = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_HEAT_TRANSFER);
                     if (rvtHeatTransfer != null)
                     {
-                        SystemFamilyRevitParameter revThermalHeatTransfer = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtHeatTransfer);
+                        SystemFamilyRevitParameter revThermalHeatTransfer = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtHeatTransfer, false, this);
                         mRevitParameters.Add(revThermalHeatTransfer);
                     }
                     var rvtFilmDevice = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_FILM_FACTOR);
                     if (rvtFilmDevice != null)
                     {
-                        SystemFamilyRevitParameter revThermalFilmDevice = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtFilmDevice);
+                        SystemFamilyRevitParameter revThermalFilmDevice = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtFilmDevice, false, this);
                         mRevitParameters.Add(revThermalFilmDevice);
                     }
                     var rvtUniform= element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_UNIFORM_COLOR);
                     if (rvtUniform != null)
                     {
-                        SystemFamilyRevitParameter revThermalUniformColor= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtUniform);
+                        SystemFamilyRevitParameter revThermalUniformColor= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtUniform, false, this);
                         mRevitParameters.Add(revThermalUniformColor);
                     }
                     var rvtEmissivity = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_EMISSIVITY);
                     if (rvtEmissivity != null)
                     {
-                        SystemFamilyRevitParameter revThermalEmissivity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtEmissivity);
+                        SystemFamilyRevitParameter revThermalEmissivity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtEmissivity, false, this);
                         mRevitParameters.Add(revThermalEmissivity);
                     }
                     var rvtDensity = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_STRUCTURAL_DENSITY);
@@ -195,55 +195,55 @@ namespace VelbeRex.Revit.Addin
                     // entry with this mapping key, so the catalogue sees a single density.
                     if (rvtDensity != null && mRevitParameters.Find(x => { return x.VelbeRexProperty.MappingKey == "PHY_MATERIAL_PARAM_STRUCTURAL_DENSITY"; }) == null)
                     {
-                        SystemFamilyRevitParameter revThermalDensity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDensity);
+                        SystemFamilyRevitParameter revThermalDensity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDensity, false, this);
                         mRevitParameters.Add(revThermalDensity);
                     }
                     var rvtCondensationResistance = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_CONDENSATION_RESISTANCE);
                     if (rvtCondensationResistance != null)
                     {
-                        SystemFamilyRevitParameter revThermalCondensResistance= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtCondensationResistance);
+                        SystemFamilyRevitParameter revThermalCondensResistance= new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtCondensationResistance, false, this);
                         mRevitParameters.Add(revThermalCondensResistance);
                     }
                     var rvtPrecipitatedWaterResistance = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_PRECIPITATED_WATER_RESISTANCE);
                     if (rvtPrecipitatedWaterResistance != null)
                     {
-                        SystemFamilyRevitParameter revThermalPrecipitatedWater = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtPrecipitatedWaterResistance);
+                        SystemFamilyRevitParameter revThermalPrecipitatedWater = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtPrecipitatedWaterResistance, false, this);
                         mRevitParameters.Add(revThermalPrecipitatedWater);
                     }
                     var rvtInitialWaterConcentration = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_INITIAL_WATER_CONCENTRATION);
                     if (rvtInitialWaterConcentration != null)
                     {
-                        SystemFamilyRevitParameter revThermalInitialWater = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtInitialWaterConcentration);
+                        SystemFamilyRevitParameter revThermalInitialWater = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtInitialWaterConcentration, false, this);
                         mRevitParameters.Add(revThermalInitialWater);
                     }
                     var rvtHygroscopicConcentration = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_HYGROSCOPIC_CONCENTRATION);
                     if (rvtHygroscopicConcentration != null)
                     {
-                        SystemFamilyRevitParameter revThermalHygroscopic = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtHygroscopicConcentration);
+                        SystemFamilyRevitParameter revThermalHygroscopic = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtHygroscopicConcentration, false, this);
                         mRevitParameters.Add(revThermalHygroscopic);
                     }
                     var rvtMaximumConcentration = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_MAXIMUM_CONCENTRATION);
                     if (rvtMaximumConcentration != null)
                     {
-                        SystemFamilyRevitParameter revThermalMaximumConcentration = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtMaximumConcentration);
+                        SystemFamilyRevitParameter revThermalMaximumConcentration = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtMaximumConcentration, false, this);
                         mRevitParameters.Add(revThermalMaximumConcentration);
                     }
                     var rvtWaterAbsorption = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_WATER_ABSORPTION);
                     if (rvtWaterAbsorption != null)
                     {
-                        SystemFamilyRevitParameter revThermalWaterAbsorption = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtWaterAbsorption);
+                        SystemFamilyRevitParameter revThermalWaterAbsorption = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtWaterAbsorption, false, this);
                         mRevitParameters.Add(revThermalWaterAbsorption);
                     }
                     var rvtDiffusionResistance = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_VAPOR_DIFFUSION_RESISTANCE);
                     if (rvtDiffusionResistance != null)
                     {
-                        SystemFamilyRevitParameter revThermalVaporDiffusionResistance = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDiffusionResistance);
+                        SystemFamilyRevitParameter revThermalVaporDiffusionResistance = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDiffusionResistance, false, this);
                         mRevitParameters.Add(revThermalVaporDiffusionResistance);
                     }
                     var rvtOpenPorosity = element.get_Parameter(BuiltInParameter.PHY_MATERIAL_PARAM_OPEN_POROSITY);
                     if (rvtOpenPorosity != null)
                     {
-                        SystemFamilyRevitParameter revThermalOpenPorosity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtOpenPorosity);
+                        SystemFamilyRevitParameter revThermalOpenPorosity = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtOpenPorosity, false, this);
                         mRevitParameters.Add(revThermalOpenPorosity);
                     }
 
@@ -256,14 +256,14 @@ namespace VelbeRex.Revit.Addin
             var rvtColorParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_MATERIAL_COLOR);
             if (rvtColorParameter != null)
             {
-                SystemFamilyRevitParameter revColorParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtColorParameter);
+                SystemFamilyRevitParameter revColorParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtColorParameter, false, this);
                 mRevitParameters.Add(revColorParameter);
             }
             
             var rvtClassParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_MATERIAL_CLASS);
             if (rvtClassParameter != null)
             {
-                SystemFamilyRevitParameter revClassParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtClassParameter);
+                SystemFamilyRevitParameter revClassParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtClassParameter, false, this);
                 mRevitParameters.Add(revClassParameter);
             }
             
@@ -272,34 +272,34 @@ namespace VelbeRex.Revit.Addin
                 rvtAuthorParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_AUTHOR);
             if (rvtAuthorParameter != null)
             {
-                SystemFamilyRevitParameter revAuthorParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtAuthorParameter);
+                SystemFamilyRevitParameter revAuthorParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtAuthorParameter, false, this);
                 mRevitParameters.Add(revAuthorParameter);
             }
             var rvtDescriptionParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_MATERIAL_DESCRIPTION);
             if (rvtDescriptionParameter != null)
             {
-                SystemFamilyRevitParameter revDescriptionParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDescriptionParameter);
+                SystemFamilyRevitParameter revDescriptionParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtDescriptionParameter, false, this);
                 mRevitParameters.Add(revDescriptionParameter);
             }
             
             var rvtKeyWordParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_KEYWORD);
             if (rvtKeyWordParameter != null)
             {
-                SystemFamilyRevitParameter revKeywordParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtKeyWordParameter);
+                SystemFamilyRevitParameter revKeywordParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtKeyWordParameter, false, this);
                 mRevitParameters.Add(revKeywordParameter);
             }
             
             var rvtImageParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_IMAGE);
             if (rvtImageParameter != null)
             {
-                SystemFamilyRevitParameter revImageParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtImageParameter);
+                SystemFamilyRevitParameter revImageParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtImageParameter, false, this);
                 mRevitParameters.Add(revImageParameter);
             }
             
             var rvtUrlParameter = mRvtMaterial.get_Parameter(BuiltInParameter.ALL_MODEL_URL);
             if (rvtUrlParameter != null)
             {
-                SystemFamilyRevitParameter revUrlParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtUrlParameter);
+                SystemFamilyRevitParameter revUrlParameter = new SystemFamilyRevitParameter(mRvtMaterial.Document, rvtUrlParameter, false, this);
                 mRevitParameters.Add(revUrlParameter);
             }
 
@@ -672,7 +672,7 @@ namespace VelbeRex.Revit.Addin
                                 var rvtParam = newVariant.FindOrCreateParameter(inRvtUIDocument.Application.Application, propToReassign, string.Empty, sharedParameterFile, parameterNamestoReplaceInFormulas);
                                 if (rvtParam != null)
                                 {
-                                    rvtParam.SetValue(propToReassign);
+                                    rvtParam.SetValue(propToReassign, null);
                                 }
                             }
                             catch
@@ -706,14 +706,14 @@ namespace VelbeRex.Revit.Addin
                 // once.
                 loadTrans.Commit();
                 // Geometry-only downloads leave texture paths untouched.
-                if (inDownloadType != BACCallback.DownloadType.Geometry) 
+                if (inDownloadType != BACCallback.DownloadType.kObjectUpdate2) 
                 {
                     AdaptDownloadTextures(newCreatedMaterial, inVelbeRexObjectCreation);
                 }
             }
             catch (Exception ex)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cError,"Error in MaterialRevitObject.AddToDocument : " + ex.Message);
+                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError,"Error in MaterialRevitObject.AddToDocument : " + ex.Message);
                 return false;
             }
             return true;
@@ -762,35 +762,35 @@ namespace VelbeRex.Revit.Addin
                                         try
                                         {
                                              var imageFileProperty = tryConnectedProperty.FindByName("unifiedbitmap_Bitmap") as AssetPropertyString;
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, "Path retrieved by Revit API");
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, imageFileProperty.Value                                      );
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "Path retrieved by Revit API");
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, imageFileProperty.Value                                      );
                                             // Only the file name of the original path is kept; the
                                             // folder part is dropped. For example
                                             // "C:\\x\\brick.png|y" becomes Textures\\brick.png.
                                             var cleanedPath = CleanSimplifyPath(imageFileProperty.Value);
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, "Clean path");
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, cleanedPath);
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "Clean path");
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, cleanedPath);
                                             var imageName = System.IO.Path.GetFileName(cleanedPath);
                                             var pathToInsert = System.IO.Path.Combine(dirInfo.FullName, imageName);
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, "Path to insert");
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, pathToInsert);
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "Path to insert");
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, pathToInsert);
                                             // A path is only relinked when Revit accepts the value
                                             // and the copied file is present; otherwise the
                                             // original path stays.
                                             if (imageFileProperty.IsValidValue(pathToInsert) && System.IO.File.Exists(pathToInsert))
                                             {
                                                 imageFileProperty.Value = pathToInsert;
-                                                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, "Path INSERTED");
+                                                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "Path INSERTED");
                                             }
                                             else
                                             {
-                                                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cMessage, "Path NOT inserted");
+                                                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kMessage, "Path NOT inserted");
 
                                             }
                                         }
                                         catch (Exception ex)
                                         {
-                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.cError, "Error reassigning texture path values: " + ex.Message);
+                                            GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "Error reassigning texture path values: " + ex.Message);
                                         }
                                     }
                                 }

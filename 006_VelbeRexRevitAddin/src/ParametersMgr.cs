@@ -1,7 +1,6 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Windows;
-using BACRevitWPFFamilyLoaderUserControl;
 using System;
 using System.Collections.Generic;
 using Windows = System.Windows;
@@ -9,7 +8,7 @@ using Winforms = System.Windows.Forms;
 using System.Windows.Forms;
 using System.IO;
 using System.Windows.Interop;
-using BACObjectCreation;
+using static VelbeRex.BACObjectCreation;
 using System.Runtime.ExceptionServices;
 
 namespace VelbeRex.Revit.Addin

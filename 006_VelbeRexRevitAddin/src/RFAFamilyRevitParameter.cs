@@ -8,6 +8,7 @@ namespace VelbeRex.Revit.Addin
     public class RFAFamilyRevitParameter : BaseRevitParameter
     {
         public FamilyParameter mRvtParameter;
+        public override object FamilyParameter { get { return mRvtParameter; } }
         public FamilyType mRvtFamilyType;
         private readonly Document mRvtDocument;
 
@@ -48,7 +49,7 @@ namespace VelbeRex.Revit.Addin
             VelbeRexProperty.PlatformSpecificCAOData.AddCustomData(ParametersMgr.sParamTypePlatformSpecificCAODataName, paramType);
 
             VelbeRexProperty.DataType = RvtToBACDataType(inRvtFamilyParameter.StorageType);
-            VelbeRexProperty.EditType = BACObjectProperty.EEditType.RevitCustomFamilyParam;
+            VelbeRexProperty.EditType = BACObjectProperty.EEditType.kETInputData;
             VelbeRexProperty.IsDeterminedByFormula = (inRvtFamilyParameter.Formula != null);
             // ElementId parameters are always shown as read-only to the catalogue, even when Revit
             // would allow writing them.
@@ -287,17 +288,17 @@ namespace VelbeRex.Revit.Addin
                 return;
 
             // Integer parameters get the raw double from the type catalogue.
-            if (VelbeRexProperty.DataType == BACObjectProperty.EDataType.Integer)
+            if (VelbeRexProperty.DataType == BACObjectProperty.EDataType.kDTInteger)
             {
                 mRvtDocument.FamilyManager.Set(mRvtParameter, internalValue);
             }
-            else if (VelbeRexProperty.DataType == BACObjectProperty.EDataType.ElementId ||
-                     VelbeRexProperty.DataType == BACObjectProperty.EDataType.String)   
+            else if (VelbeRexProperty.DataType == BACObjectProperty.EDataType.kDTUndefined ||
+                     VelbeRexProperty.DataType == BACObjectProperty.EDataType.kDTString)   
             {
                 var sValue = int.Parse(stringValue);
                 mRvtDocument.FamilyManager.Set(mRvtParameter, sValue);
             }
-            else if (VelbeRexProperty.DataType == BACObjectProperty.EDataType.Text)
+            else if (VelbeRexProperty.DataType == BACObjectProperty.EDataType.kDTText)
             {
                 mRvtDocument.FamilyManager.Set(mRvtParameter, stringValue);
             }

@@ -10,7 +10,6 @@ namespace VelbeRex.Revit.Addin
     using Autodesk.Revit.UI.Events;
     using Autodesk.Revit.ApplicationServices;
     using VelbeRex.Revit.Addin.Tools;
-    using VelbeRex.Revit.Addin.Tools.BuiltInParameters.Helpers;
     
 
     /// <summary>

@@ -9,7 +9,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Exceptions;
-using VelbeRex.Revit.Addin.RennoTor;
+using RennoTor;
 using VelbeRex.Revit.Addin.Dialogs;
 using VelbeRex.Revit.Addin.Tools.Auxiliary;
 using VelbeRex.Revit.Addin;
@@ -736,7 +736,7 @@ namespace VelbeRex.Revit.Addin
 				rvtApplication = GlobalApplication.sUIApp.Application;
 			}
 			// case: we are using bactool to zip a file onto a rfa
-			if( inVelbeRexDownloadType == BACCallback.DownloadType.DownloadAndPutOnFamily
+			if( inVelbeRexDownloadType == BACCallback.DownloadType.kImportProperties
 				&& rvtCategory == null && rvtFamilyName == null)	// custom data should not be present.
 			{
 				// inRvtUIDocument is dereferenced here without a null check, although

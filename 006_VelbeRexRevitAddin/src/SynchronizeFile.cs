@@ -9,9 +9,6 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI.Events;
 using VelbeRex.Revit.Addin.Tools;
 using VelbeRex.Revit.Addin.Tools.Auxiliary;
-using VelbeRex.Revit.Addin.Tools.BuiltInParameters;
-using VelbeRex.Revit.Addin.Tools.BuiltInParameters.Helpers;
-using VelbeRex.Revit.Addin.Tools.Extensions;
 using DB = Autodesk.Revit.DB;
 
 namespace VelbeRex.Revit.Addin

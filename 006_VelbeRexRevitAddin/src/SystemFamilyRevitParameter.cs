@@ -7,6 +7,7 @@ namespace VelbeRex.Revit.Addin
     public class SystemFamilyRevitParameter : BaseRevitParameter
     {
         public  Parameter mRvtParameter;
+        public override object FamilyParameter { get { return mRvtParameter; } }
         private readonly  Document mRvtDocument;
 
           public SystemFamilyRevitParameter(Document inRvtDocument,
@@ -41,7 +42,7 @@ namespace VelbeRex.Revit.Addin
 
               VelbeRexProperty.DataType = RvtToBACDataType(inRvtParameter.StorageType);
 
-              VelbeRexProperty.EditType = BACObjectProperty.EEditType.eSimpleEdit;
+              VelbeRexProperty.EditType = BACObjectProperty.EEditType.kETInputData;
               VelbeRexProperty.IsDeterminedByFormula = false;
               // ElementId parameters are always marked read-only, even when Revit would allow them
               // to be edited.

@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using VelbeRex.Common.Interfaces;
 using System;
 using System.Collections.Generic;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.IO;
-using BACObjectCreation = VelbeRex.Common.BACObjectCreation;
+using BACObjectCreation = VelbeRex.BACObjectCreation;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using SharedTorveLor.RevitVariants;
@@ -63,7 +63,7 @@ namespace VelbeRex.Revit.Addin
         /// Exports the wrapped view into a fresh imperial project saved as "&lt;element id&gt;.rvt"
         /// in the signal's output folder; exceptions propagate to the caller unchanged.
         /// </summary>
-        public override void FillUboModelInfos(BACObject.BACObjectInfo inObjectInfo, BACCallback.BACGetModelSignal inSignal)
+        public override void FillUboModelInfos(VelbeRex.BACObjectInfo inObjectInfo, BACCallback.BACGetModelSignal inSignal)
         {
             string lRvtFamilyFileName = this.RvtDefinitionId + ".rvt";
             string lRvtFilePath = Path.Combine(inSignal.OutputFolderPath, lRvtFamilyFileName);
@@ -367,7 +367,7 @@ namespace VelbeRex.Revit.Addin
             return trueledger;
         }
 
-        public override void FillUboDefinition(BACObject.BACObjectInfo inObjectInfo)
+        public override void FillUboDefinition(VelbeRex.BACObjectInfo inObjectInfo)
         {
             inObjectInfo.UboKind = this.GetUboKind();
         }
@@ -489,12 +489,12 @@ namespace VelbeRex.Revit.Addin
         /// </summary>
         /// <param name="inObjectInfo"></param>
         /// <param name="inRequestAllTypes">True : Get all the types in CurrentDocument False : Pour le moment on ne fera qu'a la demande</param>
-        public override void FillUboProperties(BACObject.BACObjectInfo inObjectInfo, bool inRequestAllTypes)
+        public override void FillUboProperties(VelbeRex.BACObjectInfo inObjectInfo, bool inRequestAllTypes)
         {
             List<BaseRevitParameter> lParams = this.GetParameters("");
 
             // ajoute une varaint, current type uniquement pour le moment
-            BACObject.BACObjectVariant lVariant = inObjectInfo.Variants.Add();
+            VelbeRex.BACObjectVariant lVariant = inObjectInfo.Variants.Add();
             lVariant.Name = this.CurrentType.Name;
             lVariant.IsCurrent = true;
 
@@ -505,7 +505,7 @@ namespace VelbeRex.Revit.Addin
                 // entry.
                 foreach (string lVelbeRexLinkedVariantId in this.CurrentType.VelbeRexLinkedVariantIds.Split(';').ToList<string>())
                 {
-                    BACObject.BACObjectInfoLink lLinkedVariant = lVariant.LinkedVariants.Add();
+                    BACObjectLinkedVariant lLinkedVariant = lVariant.LinkedVariants.Add();
                     lLinkedVariant.Id = lVelbeRexLinkedVariantId;
                 }
             }
@@ -513,7 +513,7 @@ namespace VelbeRex.Revit.Addin
             // remplie les valeurs des propriétés
             foreach (BaseRevitParameter lParam in lParams)
             {
-                BACObject.BACObjectProperty lProp = lVariant.Properties.Add();
+                VelbeRex.BACObjectProperty lProp = lVariant.Properties.Add();
                 lParam.VelbeRexProperty.CopyTo(lProp);
 
                 // Schedules publish property definitions only, with empty values, because their
@@ -599,7 +599,7 @@ namespace VelbeRex.Revit.Addin
             }
             catch (Exception ex)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.LOG_ERROR, "Error in ViewFamiliesRevitObject.AddToDocument : " + ex.Message);
+                GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "Error in ViewFamiliesRevitObject.AddToDocument : " + ex.Message);
                 return false;
             }
         }

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using VelbeRex.Revit.Addin.DataExchange;
-using VelbeRex.Revit.Addin.DataStructure;
 using VelbeRex.Revit.Addin.Tools.Auxiliary;
 
 namespace VelbeRex.Revit.Addin.Dialogs
@@ -107,15 +105,15 @@ namespace VelbeRex.Revit.Addin.Dialogs
             BACDeveloperTools devTools = GlobalApplication.sBacEngineMgr.DeveloperTools;
             // Setting Checked raises CheckedChanged, which writes the same precision straight back
             // to DeveloperTools. If no case matches, no radio button is checked.
-            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.eLogPrecision_Standard)
+            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.kStandard)
             {
                 radioButton_logstandard.Checked = true;
             }
-            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.eLogPrecision_Precise)
+            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.kPrecise)
             {
                 radioButton_logprecise.Checked = true;
             }
-            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.eLogPrecision_HyperPrecise)
+            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.kFull)
             {
                 radioButton_loghyperPrecise.Checked = true;
             }
@@ -335,7 +333,7 @@ namespace VelbeRex.Revit.Addin.Dialogs
 
         private void button_showlog_Click(object sender, EventArgs e)
         {
-            Form form = new VelbeRex.Revit.Addin.Tools.Auxiliary.LogWindow(GlobalApplication.sBacEngineMgr);
+            Form form = new VelbeRex.LogWindow(GlobalApplication.sBacEngineMgr);
             // The owner keeps the log window above this dialog. ShowDialog blocks until the window
             // closes.
             form.Owner = this;
@@ -348,7 +346,7 @@ namespace VelbeRex.Revit.Addin.Dialogs
             // newly selected level. The same applies to the two handlers below.
             if (radioButton_logstandard.Checked == true)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.LogPrecision = BACDeveloperTools.eLogPrecision.eLogPrecision_Standard;
+                GlobalApplication.sBacEngineMgr.DeveloperTools.LogPrecision = BACDeveloperTools.eLogPrecision.kStandard;
             }
         }
 
@@ -356,7 +354,7 @@ namespace VelbeRex.Revit.Addin.Dialogs
         {
             if (radioButton_logprecise.Checked == true)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.LogPrecision = BACDeveloperTools.eLogPrecision.eLogPrecision_Precise;
+                GlobalApplication.sBacEngineMgr.DeveloperTools.LogPrecision = BACDeveloperTools.eLogPrecision.kPrecise;
             }
         }
 
@@ -364,7 +362,7 @@ namespace VelbeRex.Revit.Addin.Dialogs
         {
             if (radioButton_loghyperPrecise.Checked == true)
             {
-                GlobalApplication.sBacEngineMgr.DeveloperTools.LogPrecision = BACDeveloperTools.eLogPrecision.eLogPrecision_HyperPrecise;
+                GlobalApplication.sBacEngineMgr.DeveloperTools.LogPrecision = BACDeveloperTools.eLogPrecision.kFull;
             }
         }
         #endregion

@@ -110,7 +110,7 @@ namespace VelbeRex.Revit.Addin.Drafter
 				theMsg += "\r\n";
 				theMsg +=  mExceptionManager.ToString( "" );
 				
-				GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry( BACDeveloperTools.eLogEntry.CommandError, "GetModelInfoTask : " + theMsg );
+				GlobalApplication.sBacEngineMgr.DeveloperTools.AddLogEntry( BACDeveloperTools.eLogEntry.kError, "GetModelInfoTask : " + theMsg );
 			}
 		}
 		

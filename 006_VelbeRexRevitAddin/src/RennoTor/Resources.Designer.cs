@@ -59,6 +59,12 @@ namespace RennoTor {
             }
         }
         
+        public static string chparam23 {
+            get {
+                return ResourceManager.GetString("chparam23", resourceCulture);
+            }
+        }
+        
         public static string ClassifyCommandName {
             get {
                 return ResourceManager.GetString("ClassifyCommandName", resourceCulture);

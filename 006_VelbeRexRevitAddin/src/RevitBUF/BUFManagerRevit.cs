@@ -6,10 +6,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using newSDK;
 using System.IO;
-using VelbeRex.Utils;
-using VelbeRex.Utils.Diagnostic;
 using VelbeRex.Common;
-using VelbeRex.Tools.BridgeWebAPI;
 using VelbeRex.Core.Domain.SmartDownload;
 using VelbeRex.Revit.Addin.Tools.Auxiliary;
 using Microsoft.WindowsAPICodePack.Shell;
@@ -340,7 +337,7 @@ namespace VelbeRex.Revit.Addin.RevitBUF
                 // Matching is by base name, case-sensitive. "Door.rfa" pairs only with "Door.txt".
                 var typecatalog = typeCatalogs.FirstOrDefault(x => x.Name == Path.GetFileNameWithoutExtension(path));
 
-                SMModel model = ScanModel(path, ref result, ModeBUF.GetObject, typecatalog, ref bundle, ref ignoredNewerModels);
+                SMModel model = ScanModel(path, ref result, ModeBUF.OnlyRecursiveModels, typecatalog, ref bundle, ref ignoredNewerModels);
 
                 if (typecatalog != null)
                 {
@@ -384,7 +381,7 @@ namespace VelbeRex.Revit.Addin.RevitBUF
             foreach (string file in files)
             {
                 _logger?.AddLogMessage($"      {file}");
-                SMModel model = ScanModel(file, ref result, ModeBUF.Insert, typeCatalog: null, ref bundle, ref ignoredNewerModels);
+                SMModel model = ScanModel(file, ref result, ModeBUF.AllMediaFromStructuredFolders, typeCatalog: null, ref bundle, ref ignoredNewerModels);
                 string extension = System.IO.Path.GetExtension(file);
                 
                 model.Complements = new List<SMModelComplement>();

@@ -1,6 +1,5 @@
 using VelbeRex.Revit.Addin;
 using SharedTorveLor;
-using SharedTorveLor.RevitObjects;
 
 namespace SharedTorveLor.RevitVariants
 {

@@ -11,9 +11,9 @@ using Microsoft.WindowsAPICodePack.Dialogs;
 
 namespace VelbeRex.Revit.Addin.Tools.Auxiliary
 {
-    public class Utils
+    public static class Utils
     {
-        public static string ReplaceInvalidFileNameChars(string filename)
+        public static string ReplaceInvalidFileNameChars(this string filename)
         {
             string invalidChars = Regex.Escape(new string(Path.GetInvalidFileNameChars()));
             // Replaces runs of invalid characters with a single "_", and also replaces trailing
@@ -33,7 +33,7 @@ namespace VelbeRex.Revit.Addin.Tools.Auxiliary
             return lineCategories;
         }
 
-        public static string GetNullCategoryName(BaseRevitObject obj)
+        public static string GetNullCategoryName(this BaseRevitObject obj)
         {
             if (obj is DefaultSystemFamilyRevitObject)
             {
@@ -54,7 +54,21 @@ namespace VelbeRex.Revit.Addin.Tools.Auxiliary
             return null;
         }
 
-        public static void CreateActiveViewIdsFile(UIDocument uiDoc)
+        /// <summary>
+        /// The same names, by the BNull value of the kind of object that has no category.
+        /// </summary>
+        public static string GetNullCategoryName(int nullCategory)
+        {
+            switch ((BNull)nullCategory)
+            {
+                case BNull.FILL_PATTERN_MODEL: return "Fill Pattern Model";
+                case BNull.FILL_PATTERN_DRAFTING: return "Fill Pattern Drafting";
+                case BNull.LINESTYLE: return "Line Style";
+            }
+            return null;
+        }
+
+        public static void CreateActiveViewIdsFile(this UIDocument uiDoc)
         {
             List<Element> elements = new FilteredElementCollector(uiDoc.Document, uiDoc.Document.ActiveView.Id).Cast<Element>().ToList();
             string content = "";

@@ -1,0 +1,12 @@
+// Stand-in for Autodesk.Revit.DB.Mechanical in Autodesk's RevitAPI.dll: the Revit mechanical (MEP) API.
+// The add-in imports this namespace and uses nothing of it: one empty class keeps the namespace.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public class Duct
+    {
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for Autodesk.Revit.DB.Plumbing in Autodesk's RevitAPI.dll: the Revit plumbing API.
+// The add-in imports this namespace and uses nothing of it: one empty class keeps the namespace.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB.Plumbing
+{
+    public class Pipe
+    {
+    }
+}
