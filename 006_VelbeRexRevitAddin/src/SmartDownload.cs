@@ -20,8 +20,8 @@ namespace VelbeRex.Revit.Addin
         /// longer has, and the object's BC_* ids. An ids update (sent back after an upload) writes
         /// the ids only.
         /// Then, when inInstanciateInProject is set, the object is loaded into the active document
-        /// (AddToDocument also requests the placement of its type, except for a quick download,
-        /// which brings the type only) and its own document closed; inPlaceInstance also puts one
+        /// (AddToDocument may also request the placement of its type for a new download) and its own
+        /// document closed; inPlaceInstance also puts one
         /// instance in the document. Exports pass both false: they work on the object's own document.
         /// Returns false when the object could not be written or loaded; the cause is logged, in
         /// the export log when there is one.

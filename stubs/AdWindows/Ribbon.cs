@@ -62,8 +62,11 @@ namespace Autodesk.Windows
         public bool AllowInStatusBar { get; set; }
         public bool AllowInToolBar { get; set; }
         public int GroupLocation { get; set; }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        // The images are kept in object fields so that the ribbon item types load where WPF is
+        // missing (Mono): a ribbon click runs there, only reading an image needs WPF.
+        private object mImage, mLargeImage;
+        public ImageSource Image { get { return (ImageSource)mImage; } set { mImage = value; } }
+        public ImageSource LargeImage { get { return (ImageSource)mLargeImage; } set { mLargeImage = value; } }
         public double MinHeight { get; set; }
         public double MinWidth { get; set; }
         public RibbonItemSize Size { get; set; }
@@ -81,7 +84,9 @@ namespace Autodesk.Windows
 
     public class RibbonButton : RibbonCommandItem
     {
-        public Orientation Orientation { get; set; }
+        // An object field for the same reason as the images above.
+        private object mOrientation;
+        public Orientation Orientation { get { return mOrientation == null ? default(Orientation) : (Orientation)mOrientation; } set { mOrientation = value; } }
     }
 
     public class RibbonRowPanel : RibbonItem
