@@ -49,7 +49,7 @@ namespace AutoCAD
                     {
                         // Download types other than these and the object update are skipped with
                         // no effect.
-                        if (mSignal.Type == DownloadType.dt3DMaster || mSignal.Type == DownloadType.dt3DMasterToBrowserCache)
+                        if (mSignal.Type == DownloadType.kSmartDownload || mSignal.Type == DownloadType.kQuickDownload)
                         {
                             string modelFilePath = objCreation.ModelPath;
 
@@ -75,7 +75,7 @@ namespace AutoCAD
                             AutoCADTools.InsertBlockReferenceWithDragAndDrop(blockTableRecord, objCreation);
 
                         }
-                        else if (mSignal.Type == DownloadType.dtTypeObjectUpdate)
+                        else if (mSignal.Type == DownloadType.kObjectIdsUpdate)
                         {
                             foreach (BlockTableRecord bkRecord in AutoCADTools.GetBlockTableRecords(OpenMode.ForWrite))
                             {

@@ -685,7 +685,7 @@ namespace BririTo
 
                     } // end if (mSignal.Type == BACCallback.DownloadType.kObjectUpdate) 
 
-                    else if (mSignal.Type == BACCallback.DownloadType.kDataDownload)
+                    else if (mSignal.Type == BACCallback.DownloadType.kImportProperties)
                     {
                         // Confirm applies parameters to an object the user picks, once for each
                         // object in the signal. If the pick returns nothing, that entry is
@@ -696,7 +696,7 @@ namespace BririTo
                             // Set Parameters Value.
                             RhinoTools.BacObjectToRhinoObject(curBACObject, activeObject);
                         }
-                    } // end if (mSignal.Type == BACCallback.DownloadType.kDataDownload) 
+                    } // end if (mSignal.Type == BACCallback.DownloadType.kImportProperties) 
 
                 } // end foreach (BACObjectCreation curBACObject in mSignal.Objects) 
             }

@@ -42,6 +42,7 @@ namespace Rhino
 
         internal static void OnIdle() { Idle?.Invoke(null, EventArgs.Empty); }
         internal static void OnClosing() { Closing?.Invoke(null, EventArgs.Empty); }
+        internal static void Reset() { Idle = null; Closing = null; }
     }
 
     public class RhinoDoc
@@ -78,6 +79,14 @@ namespace Rhino
         public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Millimeters;
         public ObjectTable Objects { get; private set; }
         public ViewTable Views { get; private set; }
+
+        internal static void Reset()
+        {
+            CloseDocument = null;
+            lock (sOpenDocuments)
+                sOpenDocuments.Clear();
+            ActiveDoc = null;
+        }
 
         internal void Close()
         {

@@ -61,7 +61,19 @@ namespace Rhino.Runtime
         /// <summary>Raises RhinoApp.Idle once, as Rhino does whenever it is waiting for input.</summary>
         public static void RaiseIdle() { RhinoApp.OnIdle(); }
 
-        /// <summary>Raises RhinoApp.Closing, as Rhino does when it exits.</summary>
-        public static void RaiseClosing() { RhinoApp.OnClosing(); }
+        /// <summary>
+        /// Rhino exits: raises RhinoApp.Closing, then forgets the loaded plug-ins, their commands and
+        /// event handlers and the open documents, so that a new session can start in this process.
+        /// </summary>
+        public static void Exit()
+        {
+            RhinoApp.OnClosing();
+            RhinoApp.Reset();
+            RhinoDoc.Reset();
+            lock (Command.sRegistered)
+                Command.sRegistered.Clear();
+            lock (PlugIn.sLoaded)
+                PlugIn.sLoaded.Clear();
+        }
     }
 }

@@ -12,8 +12,9 @@ namespace AutoCAD.Commands
     {
         /// <summary>
         /// Session flag runs the command in application context rather than locked to one document.
+        /// UsePickSet keeps the user's pickfirst selection for SelectImplied.
         /// </summary>
-        [CommandMethod("BACUpload", CommandFlags.Redraw | CommandFlags.Session)]
+        [CommandMethod("BACUpload", CommandFlags.Redraw | CommandFlags.Session | CommandFlags.UsePickSet)]
         public void BACUploadCmd()
         {
             BACEngine BACEngine = AutoCAD.Instance?.mBACEngine;

@@ -59,7 +59,7 @@ namespace AutoCAD.Utils
 
         public static void BlockToBacObject(BlockTableRecord block, ref BACObjectVariant outVariant)
         {
-            AddPropertyToVariant(AutoCAD.Properties.Resources.DefaultObjectName, block.Name, ref outVariant,
+            AddPropertyToVariant(Properties.Resources.DefaultObjectName, block.Name, ref outVariant,
                 BacParameterType, "Identification");
         }
 
@@ -119,11 +119,11 @@ namespace AutoCAD.Utils
         {
             if (inAutoCADParameterType == BacParameterType)
             {
-                return BACObjectProperty.EDataType.DT_String;
+                return BACObjectProperty.EDataType.kDTString;
             }
             else
             {
-                return BACObjectProperty.EDataType.DT_Number;
+                return BACObjectProperty.EDataType.kDTNumerical;
             }
         }
 
@@ -175,19 +175,19 @@ namespace AutoCAD.Utils
         /// An empty name gets an id-based fallback for file names so files don't collide, and a
         /// shared default for display.
         /// </summary>
-        public static string GetAutoCADBlockName(BlockTableRecord block, bool isForFileName)
+        public static string GetAutoCADBlockName(BlockTableRecord block, bool sanitizeFileName = false)
         {
             string name = block.Name;
 
             if (name == null || name == "")
             {
-                if (isForFileName)
+                if (sanitizeFileName)
                 {
-                    name = AutoCAD.Properties.Resources.DefaultFileNameSuffix + "-" + block.ObjectId.ToString();
+                    name = Properties.Resources.DefaultFileNameSuffix + "-" + block.ObjectId.ToString();
                 }
                 else
                 {
-                    name = AutoCAD.Properties.Resources.DefaultObjectName;
+                    name = Properties.Resources.DefaultObjectName;
                 }
             }
 

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using Rhino;
+using Rhino.ApplicationSettings;
+using Rhino.PlugIns;
+using Rhino.Runtime;
+using Xunit;
+
+namespace VelbeRex.Tests
+{
+    /// <summary>
+    /// The Rhino plug-in 003 loaded by the Rhino stand-in, talking to the engine stand-in. Commands
+    /// that read the selection (RhinoTools.GetSelectedObjects) and the queued tasks name the WPF
+    /// MessageBox and can't run under Mono; they are checked by reading.
+    /// </summary>
+    [Collection("Engine")]
+    public class RhinoPlugInTests : IDisposable
+    {
+        readonly string mData = Path.Combine(Path.GetTempPath(), "RhinoTests-" + Guid.NewGuid().ToString("N"));
+        readonly int mLanguage = AppearanceSettings.LanguageIdentifier;
+
+        public RhinoPlugInTests()
+        {
+            Environment.SetEnvironmentVariable("VELBEREX_ENGINE_DATA", mData);
+        }
+
+        public void Dispose()
+        {
+            StandInHost.Exit();
+            AppearanceSettings.LanguageIdentifier = mLanguage;
+            try { Directory.Delete(mData, true); } catch (IOException) { }
+        }
+
+        static BririTo.BririTo PlugIn { get { return BririTo.BririTo.Instance; } }
+
+        /// <summary>Rhino starts: loads the plug-in, opens a document, idles until the engine is ready.</summary>
+        static void StartRhino()
+        {
+            Assert.Equal(LoadReturnCode.Success, StandInHost.LoadPlugIn(typeof(BririTo.BririTo).Assembly.Location, out string error));
+            StandInHost.OpenDocument("House.3dm");
+            Assert.True(WaitFor(() => PlugIn.mCB.IsBacEngineReady()));
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                StandInHost.RaiseIdle();
+                Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        /// <summary>The engine's log, one "Type: Value Name=Value ..." line per entry.</summary>
+        List<string> Log()
+        {
+            var lines = new List<string>();
+            var log = new XmlDocument();
+            for (int attempt = 0; ; attempt++)
+            {
+                // Shared for writing, so the engine is never kept from saving its log.
+                try
+                {
+                    using (var file = new FileStream(Path.Combine(mData, "log.xml"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                        log.Load(file);
+                    break;
+                }
+                catch (Exception) when (attempt < 20) { Thread.Sleep(50); }
+            }
+            foreach (XmlElement message in log.GetElementsByTagName("Message"))
+            {
+                string line = message.GetAttribute("Type") + ": " + message.GetAttribute("Value");
+                foreach (XmlElement parameter in message.GetElementsByTagName("Parameter"))
+                    line += " " + parameter.GetAttribute("Name") + "=" + parameter.GetAttribute("Value");
+                lines.Add(line);
+            }
+            return lines;
+        }
+
+        [Theory]
+        [InlineData(1036, "1")] // French Rhino: kFr
+        [InlineData(1041, "0")] // a language the engine lacks: kEn
+        public void Load_StartsTheEngineAsRhinocerosInRhinosLanguage(int rhinoLanguage, string engineLanguage)
+        {
+            AppearanceSettings.LanguageIdentifier = rhinoLanguage;
+            StartRhino();
+
+            Assert.Contains("Message: Engine created CAO=Rhinoceros Version=" + RhinoApp.ExeVersion + " Language=" + engineLanguage, Log());
+            Assert.True(PlugIn.mMgr.CaoConfiguration.PseudoSyncMode);
+            Assert.True(PlugIn.mMgr.CaoConfiguration.NeedIdlingCAO);
+        }
+
+        [Fact]
+        public void EngineReady_SendsThePlugInVersion()
+        {
+            StartRhino();
+
+            Assert.True(WaitFor(() => Log().Contains("Message: Command sendversionnumber Document= Parameters=1.0.3")));
+        }
+
+        [Theory]
+        [InlineData("BACShowDrasanix", "Message: Display the catalogue panel")]
+        [InlineData("BACSettings", "Message: Display the settings")]
+        [InlineData("BACDownload", "Warning: Download: the catalogue has no object to pick")]
+        public void Command_ReachesTheEngine(string command, string engineEntry)
+        {
+            StartRhino();
+
+            Assert.True(RhinoApp.RunScript("_" + command, false));
+            Assert.True(WaitFor(() => Log().Contains(engineEntry)));
+        }
+
+        [Fact]
+        public void CommandFinished_ArmsTheCommandsAgain()
+        {
+            StartRhino();
+
+            RhinoApp.RunScript("BACDownload", false);
+            Assert.True(WaitFor(() => PlugIn.mCB.IsBacEngineReady()));
+            RhinoApp.RunScript("BACShowDrasanix", false);
+            // Settings gets no command-finished signal: the commands stay off.
+            RhinoApp.RunScript("BACSettings", false);
+            RhinoApp.RunScript("BACShowDrasanix", false);
+
+            Assert.Single(Log(), "Message: Display the catalogue panel");
+        }
+
+        [Fact]
+        public void RhinoClosing_ClosesTheEngine()
+        {
+            StartRhino();
+
+            StandInHost.Exit();
+
+            Assert.Contains("Message: Engine closed", Log());
+        }
+    }
+}
