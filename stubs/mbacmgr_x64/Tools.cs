@@ -182,7 +182,8 @@ namespace BACManaged
             var doc = new XmlDocument();
             try
             {
-                doc.Load(LogPath);
+                using (var stream = new FileStream(LogPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    doc.Load(stream);
                 if (doc.DocumentElement != null)
                     return doc;
             }
@@ -194,7 +195,8 @@ namespace BACManaged
         {
             Directory.CreateDirectory(Path.GetDirectoryName(LogPath));
             var settings = new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true, Encoding = new UTF8Encoding(false) };
-            using (XmlWriter writer = XmlWriter.Create(LogPath, settings))
+            using (var stream = new FileStream(LogPath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+            using (XmlWriter writer = XmlWriter.Create(stream, settings))
                 inDoc.Save(writer);
         }
     }

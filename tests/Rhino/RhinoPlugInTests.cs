@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml;
 using Rhino;
@@ -44,11 +45,12 @@ namespace VelbeRex.Tests
             Assert.True(WaitFor(() => PlugIn.mCB.IsBacEngineReady()));
         }
 
-        static bool WaitFor(Func<bool> condition)
+        static bool WaitFor(Func<bool> condition, bool idle = true)
         {
             for (int i = 0; i < 200 && !condition(); i++)
             {
-                StandInHost.RaiseIdle();
+                if (idle)
+                    StandInHost.RaiseIdle();
                 Thread.Sleep(50);
             }
             return condition();
@@ -126,6 +128,22 @@ namespace VelbeRex.Tests
             RhinoApp.RunScript("BACShowDrasanix", false);
 
             Assert.Single(Log(), "Message: Display the catalogue panel");
+        }
+
+        [Fact]
+        public void UploadRequest_IsQueuedAsTaskOnTheDocument()
+        {
+            StartRhino();
+            uint doc = RhinoDoc.ActiveDoc.RuntimeSerialNumber;
+
+            // The call BACUpload makes (the command reads the selection in a method naming WPF).
+            PlugIn.mMgr.Upload(doc.ToString(), new string[0]);
+
+            // Not idling: the queued task would run, and its body names WPF.
+            var queue = (System.Collections.ICollection)typeof(BririTo.TaskProcessor)
+                .GetField("mTaskQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PlugIn.TaskProcessor);
+            Assert.True(WaitFor(() => queue.Count == 1, idle: false));
+            Assert.Equal("GetDocumentObjectsTask-" + doc, queue.Cast<BririTo.Task>().Single().Id());
         }
 
         [Fact]
