@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Visual;
@@ -154,8 +155,13 @@ namespace VelbeRex.Revit.Addin.Tools.Export
                             AssetPropertyString file = connected.FindByName("unifiedbitmap_Bitmap") as AssetPropertyString;
                             if (file != null && !string.IsNullOrEmpty(file.Value))
                             {
-                                // "a.png|b.png" lists alternatives: the first one is used.
-                                return file.Value.Replace("\"", "").Split('|')[0];
+                                // "a.png|b.png" lists alternatives: the first one is used. A library
+                                // texture is stored relative to the shared textures folder or to a
+                                // render appearance path, where it is looked for as MaterialRevitObject does.
+                                string path = file.Value.Replace("\"", "").Split('|')[0];
+                                List<string> folders = new List<string>() { Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86), "Autodesk Shared", "Materials", "Textures") };
+                                folders.AddRange(GlobalApplication.sConfig.mRenderAppearancePaths);
+                                return File.Exists(path) ? path : folders.Select(x => Path.Combine(x, path)).FirstOrDefault(File.Exists) ?? path;
                             }
                         }
                     }
