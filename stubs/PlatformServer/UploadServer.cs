@@ -10,6 +10,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
+using BACManaged;
 using Newtonsoft.Json;
 using VelbeRex.Common;
 using VelbeRex.Core.Domain.SmartDownload;
@@ -47,10 +48,7 @@ namespace PlatformServer
                 probe.Stop();
             }
             BaseUrl = "http://" + IPAddress.Loopback + ":" + port;
-            dataFolder = dataFolder ?? Environment.GetEnvironmentVariable("VELBEREX_ENGINE_DATA");
-            if (string.IsNullOrEmpty(dataFolder))
-                dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VelbeRex", "EngineStandIn");
-            CatalogueFolder = Path.Combine(dataFolder, "catalogue");
+            CatalogueFolder = Path.Combine(dataFolder ?? Catalogue.FindDataFolder(), "catalogue");
             _listener.Prefixes.Add(BaseUrl + "/");
         }
 
@@ -107,9 +105,8 @@ namespace PlatformServer
         }
 
         /// <summary>
-        /// Stores the bundle XML under catalogue\&lt;objectId&gt;\ as bundle.xml with each model, photo
-        /// and document beside it, named by its Name. Missing ids (0) are assigned: the object gets
-        /// 1 + the largest object folder, each variant and model 1 + the largest in the bundle.
+        /// Stores the bundle in the catalogue through the engine stand-in's Catalogue.Store, which
+        /// assigns the missing ids and writes each model, photo and document beside bundle.xml.
         /// </summary>
         private BundleResponse Store(string xml)
         {
@@ -137,27 +134,14 @@ namespace PlatformServer
             string twice = files.GroupBy(f => f.Key, StringComparer.OrdinalIgnoreCase).FirstOrDefault(g => g.Count() > 1)?.Key;
             if (twice != null)
                 return new BundleResponse { Code = 409, Message = "Two files of the object are named " + twice };
-            Directory.CreateDirectory(CatalogueFolder);
-            if (obj.Id <= 0)
-                obj.Id = 1 + Directory.GetDirectories(CatalogueFolder).Select(d => int.TryParse(Path.GetFileName(d), out int id) ? id : 0).DefaultIfEmpty(0).Max();
-            int nextVariantId = 1 + obj.Variants.Select(v => v.Id).DefaultIfEmpty(0).Max();
-            foreach (SMVariantV4 variant in obj.Variants.Where(v => v.Id <= 0))
-                variant.Id = nextVariantId++;
-            int nextModelId = 1 + obj.Files.Select(m => int.TryParse(m.Id, out int id) ? id : 0).DefaultIfEmpty(0).Max();
-            foreach (SMModel model in obj.Files.Where(m => !int.TryParse(m.Id, out int id) || id <= 0))
-                model.Id = (nextModelId++).ToString();
             if (string.IsNullOrEmpty(obj.Revision))
                 obj.Revision = "1";
 
             // An upload with the id of a stored object replaces it.
             string folder = Path.Combine(CatalogueFolder, obj.Id.ToString());
-            if (Directory.Exists(folder))
+            if (obj.Id > 0 && Directory.Exists(folder))
                 Directory.Delete(folder, true);
-            Directory.CreateDirectory(folder);
-            foreach (KeyValuePair<string, string> file in files)
-                File.WriteAllBytes(Path.Combine(folder, file.Key), string.IsNullOrEmpty(file.Value) ? new byte[0] : Convert.FromBase64String(file.Value));
-            using (StreamWriter writer = new StreamWriter(Path.Combine(folder, "bundle.xml"), false, new UTF8Encoding(false)))
-                serializer.Serialize(writer, bundle);
+            Catalogue.Store(CatalogueFolder, bundle, obj.Id, null);
 
             return new BundleResponse
             {

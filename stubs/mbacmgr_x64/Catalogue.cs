@@ -10,7 +10,8 @@ using VelbeRex.Core.Domain.SmartDownload;
 
 namespace BACManaged
 {
-    internal static class Catalogue
+    /// <summary>The catalogue on disk; the platform-server stand-in stores its uploads through it too.</summary>
+    public static class Catalogue
     {
         private static readonly XmlSerializer sSerializer = new XmlSerializer(typeof(SMBundleV4));
 
@@ -22,7 +23,7 @@ namespace BACManaged
             DataFolder = FindDataFolder();
         }
 
-        private static string FindDataFolder()
+        public static string FindDataFolder()
         {
             string folder = Environment.GetEnvironmentVariable("VELBEREX_ENGINE_DATA");
             if (String.IsNullOrEmpty(folder))
@@ -35,9 +36,14 @@ namespace BACManaged
         /// <summary>The ids of the catalogue's objects, in numeric order.</summary>
         internal static List<int> Ids()
         {
-            if (!Directory.Exists(Folder))
+            return Ids(Folder);
+        }
+
+        private static List<int> Ids(string inCatalogueFolder)
+        {
+            if (!Directory.Exists(inCatalogueFolder))
                 return new List<int>();
-            return Directory.GetDirectories(Folder)
+            return Directory.GetDirectories(inCatalogueFolder)
                 .Select(d => Int32.TryParse(Path.GetFileName(d), out int id) && File.Exists(Path.Combine(d, "bundle.xml")) ? id : -1)
                 .Where(id => id >= 0).OrderBy(id => id).ToList();
         }
@@ -72,17 +78,23 @@ namespace BACManaged
         /// </summary>
         internal static int Store(SMBundleV4 inBundle, int inId, Dictionary<string, string> inFiles)
         {
+            return Store(Folder, inBundle, inId, inFiles);
+        }
+
+        /// <summary>The same, in the catalogue folder given.</summary>
+        public static int Store(string inCatalogueFolder, SMBundleV4 inBundle, int inId, Dictionary<string, string> inFiles)
+        {
             if (inId <= 0)
-                inId = Ids().DefaultIfEmpty(0).Max() + 1;
-            string folder = Path.Combine(Folder, inId.ToString());
+                inId = Ids(inCatalogueFolder).DefaultIfEmpty(0).Max() + 1;
+            string folder = Path.Combine(inCatalogueFolder, inId.ToString());
             Directory.CreateDirectory(folder);
             SMBimObjectV4 bim = inBundle.BimObject;
             bim.Id = inId;
             int nextVariant = bim.Variants.Select(v => v.Id).DefaultIfEmpty(0).Max() + 1;
-            foreach (SMVariantV4 variant in bim.Variants.Where(v => v.Id == 0))
+            foreach (SMVariantV4 variant in bim.Variants.Where(v => v.Id <= 0))
                 variant.Id = nextVariant++;
             int nextModel = bim.Files.Select(m => Int32.TryParse(m.Id, out int n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
-            foreach (SMModel model in bim.Files.Where(m => String.IsNullOrEmpty(m.Id) || m.Id == "0"))
+            foreach (SMModel model in bim.Files.Where(m => !Int32.TryParse(m.Id, out int n) || n <= 0))
                 model.Id = (nextModel++).ToString();
 
             var named = bim.Files.Select(m => new { m.Name, m.Content })
