@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Xml;
-using System.Xml.Linq;
-using System.Xml.Serialization;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Windows;
-using VelbeRex.Core.Domain.SmartDownload;
 using Xunit;
 
 namespace VelbeRex.Tests
@@ -22,18 +17,17 @@ namespace VelbeRex.Tests
     [Collection("Engine")]
     public class AutoCADTests : IDisposable
     {
-        private readonly string mData = Path.Combine(Path.GetTempPath(), "velberex-autocad-" + Guid.NewGuid().ToString("N"));
+        private readonly EngineData mData = new EngineData();
         private global::AutoCAD.AutoCAD mPlugIn;
 
         public AutoCADTests()
         {
-            Environment.SetEnvironmentVariable("VELBEREX_ENGINE_DATA", mData);
         }
 
         public void Dispose()
         {
             StandInHost.Quit();
-            try { Directory.Delete(mData, true); } catch (IOException) { }
+            mData.Dispose();
         }
 
         /// <summary>AutoCAD's start: load the plug-in, open a drawing, wait for the engine.</summary>
@@ -57,37 +51,10 @@ namespace VelbeRex.Tests
         private Queue<global::AutoCAD.Task> Queue =>
             (Queue<global::AutoCAD.Task>)typeof(global::AutoCAD.TaskProcessor).GetField("mTaskQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mPlugIn.TaskProcessor);
 
-        /// <summary>The engine's log; read again while the engine thread is writing it.</summary>
+        /// <summary>The values of the engine's log entries.</summary>
         private string[] Logged()
         {
-            string log = Path.Combine(mData, "log.xml");
-            for (int attempt = 0; ; attempt++)
-            {
-                try
-                {
-                    return File.Exists(log) ? XDocument.Load(log).Descendants("Message").Select(m => (string)m.Attribute("Value")).ToArray() : new string[0];
-                }
-                catch (Exception ex) when ((ex is IOException || ex is XmlException) && attempt < 40)
-                {
-                    Thread.Sleep(25);
-                }
-            }
-        }
-
-        /// <summary>A catalogue object as the platform stores it; with a model file or not.</summary>
-        private void Seed(int inId, string inName, bool inWithModel)
-        {
-            var bundle = new SMBundleV4(BundleType.Download) { BimObject = new SMBimObjectV4 { Id = inId, Revision = "1" } };
-            bundle.BimObject.Definitions.Add(new SMDefinition { Name = inName });
-            string folder = Path.Combine(mData, "catalogue", inId.ToString());
-            Directory.CreateDirectory(folder);
-            if (inWithModel)
-            {
-                bundle.BimObject.Files.Add(new SMModel { Id = "1", Name = inName + ".dwg", ModelType = "3D" });
-                File.WriteAllText(Path.Combine(folder, inName + ".dwg"), "model " + inName);
-            }
-            using (var stream = File.Create(Path.Combine(folder, "bundle.xml")))
-                new XmlSerializer(typeof(SMBundleV4)).Serialize(stream, bundle);
+            return mData.Messages().Select(m => m.GetAttribute("Value")).ToArray();
         }
 
         private class RecordingTask : global::AutoCAD.Task
@@ -144,8 +111,8 @@ namespace VelbeRex.Tests
         [InlineData("BACDownloadFiles", BACCallback.DownloadType.kQuickDownload, new[] { "1" })]
         public void ADownloadQueuesTheEnginesAnswerAsAnInsertTask(string inCommand, BACCallback.DownloadType inType, string[] inIds)
         {
-            Seed(1, "Chair", true);
-            Seed(2, "Table", false);
+            mData.Seed(1, "Chair", null, true);
+            mData.Seed(2, "Table", null, false);
             Start();
 
             Assert.True(StandInHost.RunCommand(inCommand));

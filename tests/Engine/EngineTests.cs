@@ -19,7 +19,7 @@ namespace VelbeRex.Tests
     [Collection("Engine")]
     public class EngineTests : IDisposable
     {
-        private readonly string mData = Path.Combine(Path.GetTempPath(), "velberex-engine-" + Guid.NewGuid().ToString("N"));
+        private readonly EngineData mData = new EngineData();
         private readonly BACCallback mCallback = new BACCallback();
         private readonly AutoResetEvent mFinished = new AutoResetEvent(false);
         private readonly List<BACCallback.BACDownloadIsReadySignal> mDownloads = new List<BACCallback.BACDownloadIsReadySignal>();
@@ -27,7 +27,6 @@ namespace VelbeRex.Tests
 
         public EngineTests()
         {
-            Environment.SetEnvironmentVariable("VELBEREX_ENGINE_DATA", mData);
             mCallback.BacEngineSignalCommandFinished += s => { s.Done(); mFinished.Set(); };
             mCallback.DownloadIsReady += s => { mDownloads.Add(s); s.Done(); };
         }
@@ -35,7 +34,7 @@ namespace VelbeRex.Tests
         public void Dispose()
         {
             mMgr?.Destroy();
-            try { Directory.Delete(mData, true); } catch (IOException) { }
+            mData.Dispose();
         }
 
         private TortaVan Create()
@@ -51,28 +50,9 @@ namespace VelbeRex.Tests
             return mDownloads.LastOrDefault();
         }
 
-        /// <summary>A catalogue object as the platform stores it: bundle.xml and its model file.</summary>
-        private void Seed(int inId, string inName, string inCaoId, params string[] inVariantWidths)
-        {
-            var bundle = new SMBundleV4(BundleType.Download) { BimObject = new SMBimObjectV4 { Id = inId, Revision = "1", CaoObjectId = inCaoId } };
-            bundle.BimObject.Definitions.Add(new SMDefinition { Name = inName });
-            bundle.BimObject.Files.Add(new SMModel { Id = "5", Name = inName + ".dwg", ModelType = "3D" });
-            foreach (string width in inVariantWidths)
-            {
-                var variant = new SMVariantV4 { Id = bundle.BimObject.Variants.Count + 1, Name = inName + " " + width };
-                variant.VariantValues.Add(new SMVariantValueV4 { PropertiesData = new SMVariantValueData { Name = "Width", Value = width } });
-                bundle.BimObject.Variants.Add(variant);
-            }
-            string folder = Path.Combine(mData, "catalogue", inId.ToString());
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, inName + ".dwg"), "model " + inName);
-            using (var stream = File.Create(Path.Combine(folder, "bundle.xml")))
-                new XmlSerializer(typeof(SMBundleV4)).Serialize(stream, bundle);
-        }
-
         private SMBimObjectV4 Stored(int inId)
         {
-            using (var stream = File.OpenRead(Path.Combine(mData, "catalogue", inId.ToString(), "bundle.xml")))
+            using (var stream = File.OpenRead(Path.Combine(mData.Folder, "catalogue", inId.ToString(), "bundle.xml")))
                 return ((SMBundleV4)new XmlSerializer(typeof(SMBundleV4)).Deserialize(stream)).BimObject;
         }
 
@@ -105,7 +85,7 @@ namespace VelbeRex.Tests
         [Fact]
         public void ASignalNobodySubscribesIsAnsweredAtOnce()
         {
-            Seed(1, "Chair", "c1", "0.45");
+            mData.Seed(1, "Chair", "c1", true, "0.45");
             var callback = new BACCallback();
             callback.BacEngineSignalCommandFinished += s => { s.Done(); mFinished.Set(); };
             mMgr = TortaVan.Create(callback, "DataExch", "2.0", EldeVex.kEn);
@@ -117,8 +97,8 @@ namespace VelbeRex.Tests
         [Fact]
         public void CreateWithoutTheEngineFileThrows()
         {
-            Directory.CreateDirectory(mData);
-            string copy = Path.Combine(mData, "VelbeRex.dll");
+            Directory.CreateDirectory(mData.Folder);
+            string copy = Path.Combine(mData.Folder, "VelbeRex.dll");
             File.Copy(typeof(TortaVan).Assembly.Location, copy);
             Assembly library = Assembly.LoadFile(copy);
             object callback = Activator.CreateInstance(library.GetType("VelbeRex.BACCallback"));
@@ -131,8 +111,8 @@ namespace VelbeRex.Tests
         [Fact]
         public void DownloadHandsOverEveryCatalogueObject()
         {
-            Seed(1, "Chair", "c1", "0.45", "0.50");
-            Seed(2, "Table", "c2", "1.20");
+            mData.Seed(1, "Chair", "c1", true, "0.45", "0.50");
+            mData.Seed(2, "Table", "c2", true, "1.20");
             Create();
 
             BACCallback.BACDownloadIsReadySignal signal = Run(mMgr.Download);
@@ -192,13 +172,13 @@ namespace VelbeRex.Tests
             SMVariantValueData power = stored.Variants.Single().VariantValues.Single().PropertiesData;
             Assert.Equal(new[] { "Power", "60" }, new[] { power.Name, power.Value });
             Assert.Equal(1, power.DataTypeCode);
-            Assert.Equal("lamp", File.ReadAllText(Path.Combine(mData, "catalogue", "1", stored.Files.Single().Name)));
+            Assert.Equal("lamp", File.ReadAllText(Path.Combine(mData.Folder, "catalogue", "1", stored.Files.Single().Name)));
         }
 
         [Fact]
         public void UpstreamStoresANewRevisionUnderTheObjectsId()
         {
-            Seed(1, "Chair", "c1", "0.45");
+            mData.Seed(1, "Chair", "c1", true, "0.45");
             Create();
             mCallback.GetDocumentObjects += s => throw new InvalidOperationException("not asked on upstream");
             mCallback.GetObjectPropertiesAndVariants += s =>
@@ -217,8 +197,8 @@ namespace VelbeRex.Tests
         [Fact]
         public void UpdateSendsTheCataloguesCurrentDataOfTheObjects()
         {
-            Seed(1, "Chair", "c1", "0.45");
-            Seed(2, "Table", "c2", "1.20");
+            mData.Seed(1, "Chair", "c1", true, "0.45");
+            mData.Seed(2, "Table", "c2", true, "1.20");
             Create();
 
             BACCallback.BACDownloadIsReadySignal signal = Run(() => mMgr.Update("doc", new[] { "c2" }));
@@ -230,7 +210,7 @@ namespace VelbeRex.Tests
         [Fact]
         public void DataDownloadSendsTheCataloguePropertiesOfTheObjects()
         {
-            Seed(1, "Chair", "c1", "0.45");
+            mData.Seed(1, "Chair", "c1", true, "0.45");
             Create();
 
             BACCallback.BACDownloadIsReadySignal signal = Run(() => mMgr.DataDownload("doc", new[] { "c1", "unknown" }, false));
@@ -267,7 +247,7 @@ namespace VelbeRex.Tests
             tools.AddLogEntry(BACDeveloperTools.eLogEntry.kError, "failed");
             tools.StopGlobalCommand();
             Assert.Equal(BACDeveloperTools.eLogPrecision.kPrecise, tools.LogPrecision);
-            Assert.StartsWith(mData, tools.CurrentLogPath);
+            Assert.StartsWith(mData.Folder, tools.CurrentLogPath);
 
             using (var window = new LogWindow(mMgr))
             {
@@ -286,10 +266,10 @@ namespace VelbeRex.Tests
         [Fact]
         public void ReadBundleCAOReadsABundleFileAsADownload()
         {
-            Seed(4, "Desk", "c4", "1.60");
+            mData.Seed(4, "Desk", "c4", true, "1.60");
             Create();
 
-            BACCallback.BACDownloadIsReadySignal signal = mMgr.DeveloperTools.ReadBundleCAO(Path.Combine(mData, "catalogue", "4", "bundle.xml"));
+            BACCallback.BACDownloadIsReadySignal signal = mMgr.DeveloperTools.ReadBundleCAO(Path.Combine(mData.Folder, "catalogue", "4", "bundle.xml"));
 
             Assert.Equal(BACCallback.DownloadType.kOpenFile, signal.Type);
             Assert.Equal(new[] { "4", "Desk" }, new[] { signal.Objects.Single().BACId, signal.Objects.Single().Name });

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
@@ -20,19 +19,18 @@ namespace VelbeRex.Tests
     [Collection("Engine")]
     public class RhinoPlugInTests : IDisposable
     {
-        readonly string mData = Path.Combine(Path.GetTempPath(), "RhinoTests-" + Guid.NewGuid().ToString("N"));
+        readonly EngineData mData = new EngineData();
         readonly int mLanguage = AppearanceSettings.LanguageIdentifier;
 
         public RhinoPlugInTests()
         {
-            Environment.SetEnvironmentVariable("VELBEREX_ENGINE_DATA", mData);
         }
 
         public void Dispose()
         {
             StandInHost.Exit();
             AppearanceSettings.LanguageIdentifier = mLanguage;
-            try { Directory.Delete(mData, true); } catch (IOException) { }
+            mData.Dispose();
         }
 
         static BririTo.BririTo PlugIn { get { return BririTo.BririTo.Instance; } }
@@ -60,19 +58,7 @@ namespace VelbeRex.Tests
         List<string> Log()
         {
             var lines = new List<string>();
-            var log = new XmlDocument();
-            for (int attempt = 0; ; attempt++)
-            {
-                // Shared for writing, so the engine is never kept from saving its log.
-                try
-                {
-                    using (var file = new FileStream(Path.Combine(mData, "log.xml"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
-                        log.Load(file);
-                    break;
-                }
-                catch (Exception) when (attempt < 20) { Thread.Sleep(50); }
-            }
-            foreach (XmlElement message in log.GetElementsByTagName("Message"))
+            foreach (XmlElement message in mData.Messages())
             {
                 string line = message.GetAttribute("Type") + ": " + message.GetAttribute("Value");
                 foreach (XmlElement parameter in message.GetElementsByTagName("Parameter"))
