@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using AutoCAD.Utils;
@@ -33,6 +35,10 @@ namespace AutoCAD
         {
             Instance = this;
 
+            // The build writes System.Resources.Extensions 4.0.0.0 into the plug-in's resources; AutoCAD has
+            // no redirect to the version installed beside the plug-in, so it is loaded from there.
+            AppDomain.CurrentDomain.AssemblyResolve += LoadResourceReaderBesidePlugIn;
+
             // The callback must exist before TortaVan.Create, which takes it as an argument.
             mBACEngine = new BACEngine();
             mBACEngine.mCB = new BACEngineCallback();
@@ -50,6 +56,13 @@ namespace AutoCAD
             Application.Idle += Application_Idle;
 
             mVelberexRibbonBuilder.Build();
+        }
+
+        private static Assembly LoadResourceReaderBesidePlugIn(object sender, ResolveEventArgs args)
+        {
+            string name = new AssemblyName(args.Name).Name;
+            string path = Path.Combine(Path.GetDirectoryName(typeof(AutoCAD).Assembly.Location), name + ".dll");
+            return name == "System.Resources.Extensions" && File.Exists(path) ? Assembly.LoadFrom(path) : null;
         }
 
         public void Terminate()

@@ -14,10 +14,11 @@ using VelbeRex;
 namespace AutoCADHost
 {
     /// <summary>
-    /// Plays AutoCAD for the plug-in: loads VelbeRex.AutoCAD.dll and calls its Initialize, opens a
-    /// drawing with a few blocks, runs the command named on the command line, then raises the idle
-    /// event until the plug-in's task queue is empty. It prints what the engine answered (the queued
-    /// tasks) and what the engine received (its log).
+    /// Plays AutoCAD for the plug-in: loads VelbeRex.AutoCAD.dll from the plug-in's build folder (as
+    /// AutoCAD loads a plug-in from its own folder, with no binding redirect for its dependencies),
+    /// calls its Initialize, opens a drawing with a few blocks, runs the command named on the command
+    /// line, then raises the idle event until the plug-in's task queue is empty. It prints what the
+    /// engine answered (the queued tasks) and what the engine received (its log).
     ///   AutoCADHost BACDownloadObjects | BACDownloadFiles | BACSettings | BACShowDrasanix | BACUpload
     /// </summary>
     internal class Program
@@ -32,7 +33,21 @@ namespace AutoCADHost
 
             int logged = EngineLog().Count();
             string folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-            IExtensionApplication plugIn = StandInHost.LoadExtension(Path.Combine(folder, "VelbeRex.AutoCAD.dll"));
+            string plugInFolder = Path.Combine(folder, "..", "..", "..", "..", "..", "002_AutoCAD", "bin", new DirectoryInfo(folder).Parent.Name, "net48");
+            IExtensionApplication plugIn = StandInHost.LoadExtension(Path.GetFullPath(Path.Combine(plugInFolder, "VelbeRex.AutoCAD.dll")));
+            // The ribbon tab's title and an image, read from the plug-in's resources as its ribbon reads them
+            // (the tab itself is WPF, which Mono lacks).
+            Type resources = plugIn.GetType().Assembly.GetType("AutoCAD.Properties.Resources");
+            Func<string, object> resource = name => resources.GetProperty(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            try
+            {
+                Console.WriteLine("Ribbon tab " + resource("VelbeRexName") + ", button " + resource("DownloadObjectCommandName") + " with image " + resource("DARK_DL_obj"));
+            }
+            catch (TargetInvocationException ex)
+            {
+                Console.WriteLine("The plug-in's resources can't be read: " + ex.InnerException.Message);
+            }
+
             object engine = Field(plugIn, "mBACEngine");
             object callback = Field(engine, "mCB");
             if (!Wait(() => (bool)callback.GetType().GetMethod("IsBacEngineReady").Invoke(callback, null)))
