@@ -176,9 +176,19 @@ public class IBACMgr
         EngineLog.Write(EngineLog.kMessage, "Display the catalogue panel");
     }
 
+    /// <summary>
+    /// The settings window has no controls here: it stays open for a moment, as a user reads it, then
+    /// closes, which ends the command. The moment keeps the signal behind the host's command that
+    /// opened it.
+    /// </summary>
     public void DisplaySettings()
     {
         EngineLog.Write(EngineLog.kMessage, "Display the settings");
+        Post("DisplaySettings", () =>
+        {
+            Thread.Sleep(500);
+            CommandFinished();
+        });
     }
 
     public void DisplayErrorMsg(string inMsg)

@@ -106,14 +106,15 @@ namespace VelbeRex.Tests
         {
             StartRhino();
 
-            RhinoApp.RunScript("BACDownload", false);
+            // The settings window ends with the command-finished signal, as a download does.
+            RhinoApp.RunScript("BACSettings", false);
             Assert.True(WaitFor(() => PlugIn.mCB.IsBacEngineReady()));
             RhinoApp.RunScript("BACShowDrasanix", false);
-            // Settings gets no command-finished signal: the commands stay off.
-            RhinoApp.RunScript("BACSettings", false);
-            RhinoApp.RunScript("BACShowDrasanix", false);
+            RhinoApp.RunScript("BACDownload", false);
 
-            Assert.Single(Log(), "Message: Display the catalogue panel");
+            Assert.True(WaitFor(() => Log().Contains("Warning: Download: the catalogue has no object to pick")));
+            Assert.Contains("Message: Display the settings", Log());
+            Assert.Contains("Message: Display the catalogue panel", Log());
         }
 
         [Fact]
