@@ -200,6 +200,9 @@ namespace VelbeRex.Revit.Addin
                     if (sBacEngineMgr != null
                         && mStopGlobalActionAtEnd)
                     sBacEngineMgr.DeveloperTools.StopGlobalCommand();
+                    if (mSignal != null)
+                        mSignal.Done("");
+                    mSignal = null;
                 }
 
                 public override string Name()
@@ -212,6 +215,9 @@ namespace VelbeRex.Revit.Addin
                 }
                 public override void OnFailure(string msg)
                 {
+                    if (mSignal != null)
+                        mSignal.Done(msg);
+                    mSignal = null;
                 }
         }
 #endregion

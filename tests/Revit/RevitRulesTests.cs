@@ -48,6 +48,35 @@ namespace VelbeRex.Tests
             Assert.Equal(new[] { "answered a:", "run a", "run b", "answered b:no document" }, log);
         }
 
+        /// <summary>The engine's side of a signal: the answers the add-in gives it.</summary>
+        public class EngineAnswers
+        {
+            public readonly List<string> Given = new List<string>();
+            public void Done(string inErrorString) { Given.Add(inErrorString); }
+        }
+
+        private class CommandFinishedSignal : BACCallback.BACEngineCommandFinishedSignal
+        {
+            public CommandFinishedSignal(EngineAnswers inAnswers) : base(inAnswers) { }
+        }
+
+        [Fact]
+        public void CommandFinishedTaskAnswersTheEngineOnceItHasRunOrFailed()
+        {
+            Type type = typeof(TaskProcessor).Assembly.GetType("VelbeRex.Revit.Addin.GlobalApplication+UpdateUITaskWorkarround");
+            EngineAnswers ran = new EngineAnswers(), failed = new EngineAnswers();
+            TaskProcessor processor = new TaskProcessor();
+            processor.AddTask((VelbeRex.Revit.Addin.Task)Activator.CreateInstance(type, new CommandFinishedSignal(ran), false));
+            processor.Process(new Autodesk.Revit.UI.UIApplication());
+            processor.AddTask((VelbeRex.Revit.Addin.Task)Activator.CreateInstance(type, new CommandFinishedSignal(failed), false));
+            processor.Process(null);
+            processor.Process(null);
+
+            Assert.Equal(new[] { "" }, ran.Given);
+            Assert.Single(failed.Given);
+            Assert.NotEqual("", failed.Given[0]);
+        }
+
         [Fact]
         public void TypeCatalogGivesTypesValuesAndRevitUnits()
         {

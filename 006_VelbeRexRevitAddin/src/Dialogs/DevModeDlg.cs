@@ -102,18 +102,18 @@ namespace VelbeRex.Revit.Addin.Dialogs
             }
 
             // select log precision
-            BACDeveloperTools devTools = GlobalApplication.sBacEngineMgr.DeveloperTools;
+            BACDeveloperTools devTools = GlobalApplication.sBacEngineMgr?.DeveloperTools;
             // Setting Checked raises CheckedChanged, which writes the same precision straight back
-            // to DeveloperTools. If no case matches, no radio button is checked.
-            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.kStandard)
+            // to DeveloperTools. If no case matches, or the engine is stopped, no radio button is checked.
+            if (devTools?.LogPrecision == BACDeveloperTools.eLogPrecision.kStandard)
             {
                 radioButton_logstandard.Checked = true;
             }
-            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.kPrecise)
+            if (devTools?.LogPrecision == BACDeveloperTools.eLogPrecision.kPrecise)
             {
                 radioButton_logprecise.Checked = true;
             }
-            if (devTools.LogPrecision == BACDeveloperTools.eLogPrecision.kFull)
+            if (devTools?.LogPrecision == BACDeveloperTools.eLogPrecision.kFull)
             {
                 radioButton_loghyperPrecise.Checked = true;
             }
