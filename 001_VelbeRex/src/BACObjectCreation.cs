@@ -433,8 +433,7 @@ namespace VelbeRex
             {
               if (!string.IsNullOrEmpty(mappingKey))
               {
-                dynamic dynamicProperty = new System.Dynamic.ExpandoObject();
-                dynamicProperty["CAD_MappingKey"] = mappingKey;
+                object dynamicProperty = new { CAD_MappingKey = mappingKey };
                 // This first property only carries the mapping key. It is returned as is when
                 // CAD_OldPrivateData is null or empty.
                 PropertyCreator property = new PropertyCreator(dynamicProperty, _isCommon, _isReadOnly, _isDeterminedByFormula);
@@ -473,7 +472,7 @@ namespace VelbeRex
                       }
                       i++;
                     }
-                    dynamicProperty["CustomData"] = dic;
+                    dynamicProperty = new { CAD_MappingKey = mappingKey, CustomData = dic };
                     // This rebuilds the property so that it also carries the parsed CustomData. It
                     // replaces the instance created above.
                     property = new PropertyCreator(dynamicProperty, _isCommon, _isReadOnly, _isDeterminedByFormula, false);
@@ -518,7 +517,7 @@ namespace VelbeRex
             var obj = mWrapper.GetType().GetProperty("IFC_PropertyName")?.GetValue(mWrapper, null) ?? null;
             if (obj != null)
             {
-              return new IFCDataCreator(obj, _isCommon);
+              return new IFCDataCreator(mWrapper, _isCommon);
             }
             else
             {
