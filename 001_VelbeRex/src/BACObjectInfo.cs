@@ -324,12 +324,13 @@ namespace VelbeRex
             return mCollection[index];
         }
         /// <summary>
-        /// Clears natively only; the local list keeps its entries, so Count and Get still report
+        /// Clears natively and then empties the local list, so Count and Get no longer report
         /// the old objects after this call.
         /// </summary>
         public void Clear()
         {
             mObjectNodeWrapper.GetType().GetMethod("ClearObjects").Invoke(mObjectNodeWrapper, null);
+            mCollection.Clear();
         }
     }
 
