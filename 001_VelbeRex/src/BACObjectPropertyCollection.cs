@@ -36,12 +36,12 @@ namespace VelbeRex
             return lPropertyCreator;
         }
         /// <summary>
-        /// Clears natively only; the entries already in the local snapshot remain and still wrap
-        /// the old native pointers.
+        /// Clears natively and empties the local snapshot as well.
         /// </summary>
         public void Clear()
         {
             mVariantWrapper.GetType().GetMethod("ClearProperties").Invoke(mVariantWrapper, null);
+            mCollection.Clear();
         }
     }
 
