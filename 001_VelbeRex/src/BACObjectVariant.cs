@@ -360,11 +360,12 @@ namespace VelbeRex
             return lLinkedVariantCreator;
         }
         /// <summary>
-        /// Native-only clear; the local list and Count are unchanged afterwards.
+        /// Clears the native linked variants and the local list.
         /// </summary>
         public void Clear()
         {            
             mVariantWrapper.GetType().GetMethod("ClearLinkedVariants").Invoke(mVariantWrapper, null);
+            mCollection.Clear();
         }
     }
     internal class BACObjectLinkedVariantCollectionCreator : BACObjectLinkedVariantCollection
