@@ -36,11 +36,12 @@ namespace VelbeRex
             return lVariantCreator;
         }
         /// <summary>
-        /// Only the native variants are cleared; the cached local list still holds its entries.
+        /// Clears the native variants and the cached local list.
         /// </summary>
         public void Clear()
         {            
             mObjectWrapper.GetType().GetMethod("ClearVariants").Invoke(mObjectWrapper, null);
+            mCollection.Clear();
         }
     }
     internal class BACObjectVariantCollectionCreator : BACObjectVariantCollection
