@@ -71,11 +71,15 @@ namespace AutoCAD
 
         public void BACEngineCallBack_GetDocumentObjects(BACGetDocumentObjectsSignal inSignal)
         {
-            // With no active drawing no task is queued, and this signal is never marked done.
+            // With no active drawing no task is queued, and this signal is marked done at once.
             if (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument != null)
             {
                 var task = new GetDocumentObjectsTask(inSignal);
                 AutoCAD.Instance.TaskProcessor.AddTask(task);
+            }
+            else
+            {
+                inSignal.Done();
             }
         }
 

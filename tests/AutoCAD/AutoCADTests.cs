@@ -87,6 +87,19 @@ namespace VelbeRex.Tests
         }
 
         [Fact]
+        public void AnUploadWithNoDrawingOpenIsAnsweredAtOnce()
+        {
+            // Drawings of earlier tests stay open in the stand-in; none is active here.
+            Application.DocumentManager.MdiActiveDocument = null;
+            mPlugIn = (global::AutoCAD.AutoCAD)StandInHost.LoadExtension(typeof(global::AutoCAD.AutoCAD).Assembly.Location);
+            Assert.True(Wait(() => Ready));
+
+            mPlugIn.mBACEngine.mMgr.Upload("", new string[0]);
+
+            Assert.True(Wait(() => Logged().Contains("Upload: no object to publish")));
+        }
+
+        [Fact]
         public void TheProcessorDropsAWaitingDuplicateAndRunsOneTaskPerCall()
         {
             var processor = new global::AutoCAD.TaskProcessor();
