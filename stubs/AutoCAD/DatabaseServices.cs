@@ -175,6 +175,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj;
         }
 
+        /// <summary>The stand-in has no layers, so nothing is ever locked.</summary>
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayers) { return GetObject(id, mode, openErased); }
+
         /// <summary>The object already belongs to the database once it is appended or added to a table.</summary>
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
 

@@ -139,9 +139,9 @@ namespace AutoCAD.Utils
                 ObjectIdCollection objectIds = new ObjectIdCollection();
                 objectIds.Add(block.ObjectId);
 
-                // Both names refer to one collection, so the block reference added below also ends
-                // up in objectIds.
-                ObjectIdCollection clonedObjectIds = objectIds;
+                // The definition and the block reference have different owners, so they are kept in
+                // separate collections and written out separately.
+                ObjectIdCollection clonedObjectIds = new ObjectIdCollection();
                 ObjectIdCollection blockReferenceIds = block.GetBlockReferenceIds(true, true);
 
                 // One reference is written out with the definition when any exist, so the exported
@@ -152,15 +152,21 @@ namespace AutoCAD.Utils
                     clonedObjectIds.Add(blockReferenceIds[0]);
                 }
 
-                if (clonedObjectIds.Count > 0)
+                if (objectIds.Count > 0)
                 {
                     using (Database newDatabase = new Database(true, false))
                     {
+                        document.Database.WblockCloneObjects(objectIds, newDatabase.BlockTableId, new IdMapping(),
+                            DuplicateRecordCloning.Replace, false);
+
                         // Content is placed relative to the origin, and Replace lets the
                         // definitions being written overwrite same-named records in the new
                         // database.
-                        document.Database.Wblock(newDatabase, clonedObjectIds, Point3d.Origin,
-                            DuplicateRecordCloning.Replace);
+                        if (clonedObjectIds.Count > 0)
+                        {
+                            document.Database.Wblock(newDatabase, clonedObjectIds, Point3d.Origin,
+                                DuplicateRecordCloning.Replace);
+                        }
                         newDatabase.SaveAs(filePath, DwgVersion.Current);
                     }
                 }
@@ -388,6 +394,10 @@ namespace AutoCAD.Utils
             {
                 MessageBox.Show("Exception in ImportFromFile : " + ex.Message.ToString());
             }
+            finally
+            {
+                sourceDatabase.Dispose();
+            }
 
             // Null when nothing matched or an exception was shown to the user.
             return importedBlock;
@@ -595,7 +605,7 @@ namespace AutoCAD.Utils
                 {
                     // Everything is opened for write, because the attributes of the matching
                     // references are added below.
-                    DBObject dbObject = transaction.GetObject(selectedObject.ObjectId, OpenMode.ForWrite);
+                    DBObject dbObject = transaction.GetObject(selectedObject.ObjectId, OpenMode.ForWrite, false, true);
 
                     if (dbObject == null || dbObject.GetType() != typeof(BlockReference))
                     {
