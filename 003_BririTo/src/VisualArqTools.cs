@@ -434,7 +434,8 @@ namespace BririTo
       string lShortParamId = "";
 
       // property has NO params associated, create them
-      VisualARQ.Script.AddObjectParameter(outRhinoObject.Id, inBacProperty.Name, VisualArqDataTypeFromCaoTypeName(inBacProperty.CAOParameterTypeName), inBacProperty.CAOParameterGroup, lShortParamId);
+      System.Guid lNewParamGUID = VisualARQ.Script.AddObjectParameter(outRhinoObject.Id, inBacProperty.Name, VisualArqDataTypeFromCaoTypeName(inBacProperty.CAOParameterTypeName), inBacProperty.CAOParameterGroup, lShortParamId);
+      VisualARQ.Script.SetParameterValue(lNewParamGUID, outRhinoObject.Id, inBacProperty.Value);
     }
     public static void ExportValFile (string filePath)
     {
