@@ -1,5 +1,6 @@
 using VelbeRex.Core.Domain.SmartDownload;
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -24,6 +25,8 @@ namespace VelbeRex.Utilities
         /// </summary>
         static readonly Type[] _typesToOverride = { typeof(SMBundle), typeof(SMBundleV4) };
 
+        static readonly ConcurrentDictionary<Type, XmlSerializer> _overrideSerializers = new ConcurrentDictionary<Type, XmlSerializer>();
+
         public CustomXmlSerializer(Type type)
             : base(type)
         {
@@ -35,8 +38,8 @@ namespace VelbeRex.Utilities
         }
 
         /// <summary>
-        /// Builds a fresh serializer for the runtime type of the data, so the type given to the
-        /// constructor plays no part in the output.
+        /// Serializes with a serializer for the runtime type of the data, so the type given to the
+        /// constructor plays no part in the output. The bundle types' serializer is built once.
         /// </summary>
         public void Serialize(StringWriterUtf8 sw, object dataToSerialize)
         {
@@ -51,7 +54,7 @@ namespace VelbeRex.Utilities
                 // Drops the IgnoreErrors member declared on SMBaseClass from the bundle XML.
                 xOver.Add(typeof(SMBaseClass), "IgnoreErrors", attrs);
 
-                serializer = new XmlSerializer(type, xOver);
+                serializer = _overrideSerializers.GetOrAdd(type, t => new XmlSerializer(t, xOver));
             }
             else
                 serializer = new XmlSerializer(type);
@@ -74,7 +77,7 @@ namespace VelbeRex.Utilities
 
                 xOver.Add(typeof(SMBaseClass), "IgnoreErrors", attrs);
 
-                serializer = new XmlSerializer(type, xOver);
+                serializer = _overrideSerializers.GetOrAdd(type, t => new XmlSerializer(t, xOver));
             }
             else
                 serializer = new XmlSerializer(type);
