@@ -40,9 +40,8 @@ namespace newSDK
         public string ErrorMessage
         {
             get { return _errorMessage; }
-            // Raises "Error", not "ErrorMessage", so bindings to ErrorMessage by name do not
-            // refresh.
-            set { _errorMessage = value; OnPropertyRaised("Error"); }
+            // Raises "ErrorMessage", so bindings to ErrorMessage by name refresh.
+            set { _errorMessage = value; OnPropertyRaised("ErrorMessage"); }
         }
 
         public string Status

@@ -57,8 +57,6 @@ namespace VelbeRex.Revit.Addin.RevitBUF
             string folder = mPendingFolder;
             mPendingFolder = null;
             mBUFManager.ScanFolderAsync(folder, mPendingMode, true);
-            // ErrorMessage raises PropertyChanged as "Error", so its cells are re-read here.
-            resultsListView.Items.Refresh();
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)
