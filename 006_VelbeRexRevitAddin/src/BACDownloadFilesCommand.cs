@@ -27,9 +27,11 @@ namespace VelbeRex.Revit.Addin
       command.Add("files");
       GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Download");
 
-      // Reads the active document directly, so it needs one here although availability does not
-      // check for it.
-      GlobalApplication.sBacEngineMgr.SendCommand("download_sync", RevitDocumentManager.GetDocumentId(uiApp.ActiveUIDocument.Document), command.ToArray(), false);
+      // Without an active document the command is still sent, with an empty document id.
+      string doc = "";
+      if (uiApp.ActiveUIDocument != null)
+        doc = RevitDocumentManager.GetDocumentId(uiApp.ActiveUIDocument.Document);
+      GlobalApplication.sBacEngineMgr.SendCommand("download_sync", doc, command.ToArray(), false);
 
       return Result.Succeeded;
     }
