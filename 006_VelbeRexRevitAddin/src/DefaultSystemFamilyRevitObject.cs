@@ -493,10 +493,9 @@ namespace VelbeRex.Revit.Addin
                     }
                 }
                 // IF BACID AND BACVERSION COULD'NT BE FOUND ON THE PLACED ELEMENT TRY ROOT ELEMENT
-                if (bacIdFound == false || bacVersionFound == false)
+                if ((bacIdFound == false || bacVersionFound == false) && mRvtSystemFamilyElementType != null)
                 {
-                    // This fallback reads the type without a null check, so it assumes a type is
-                    // known whenever an instance is.
+                    // This fallback reads the type only when a type is known.
                     foreach (Autodesk.Revit.DB.Parameter param in mRvtSystemFamilyElementType.Parameters)
                     {
                         if (param.Definition.Name == "BacId")
@@ -622,9 +621,11 @@ namespace VelbeRex.Revit.Addin
             // Insert new binding
             bindingMap.Insert(inRvtNewDefinition, binding, inRvtParameterGroup);
 
-            // The new parameter is looked up by name on the type even for instance bindings; if it
-            // is not found there, null is returned after the binding has already been changed.
-            foreach (Autodesk.Revit.DB.Parameter param in mRvtSystemFamilyElementType.Parameters)
+            // The new parameter is looked up by name on the placed element for instance bindings
+            // and on the type otherwise; if it is not found there, null is returned after the
+            // binding has already been changed.
+            Element paramSource = inIsInstance && mRvtSystemFamilyElement != null ? mRvtSystemFamilyElement : mRvtSystemFamilyElementType;
+            foreach (Autodesk.Revit.DB.Parameter param in paramSource.Parameters)
             {
                 if (param.Definition.Name == inRvtNewDefinition.Name)
                 {
