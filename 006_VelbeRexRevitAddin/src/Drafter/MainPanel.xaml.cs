@@ -349,7 +349,7 @@ namespace VelbeRex.Revit.Addin.Drafter
         /// </summary>
         public void ShowProgress(int inPercentage, string inMessage)
         {
-            bool initialPanelActive = this.IsEnabled;
+            bool initialPanelActive = this.updateButton.IsEnabled;
             this.EnableAllItems(true);
             this.progressBar.Visibility = System.Windows.Visibility.Visible;
             this.progressBarLabel.Visibility = System.Windows.Visibility.Visible;
