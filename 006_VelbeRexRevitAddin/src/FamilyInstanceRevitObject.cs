@@ -74,11 +74,12 @@ namespace VelbeRex.Revit.Addin
 
 
         /// <summary>
-        /// Each call opens the family again and replaces any family-document object already held,
-        /// without closing it.
+        /// Each call closes any family-document object already held, then opens the family again
+        /// and replaces it.
         /// </summary>
         private void EditFamily()
         {
+            Close();
             Document tFamilyDocument = RvtDocument.EditFamily(mRvtFamilySymbol.Family);
             if (tFamilyDocument != null)
             {
