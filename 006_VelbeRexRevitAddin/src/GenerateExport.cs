@@ -161,8 +161,9 @@ namespace VelbeRex.Revit.Addin
                             {
                                 lFamilyData.RvtDocument.FamilyManager.CurrentType = (variant as RFAFamilyRevitVariant).mRvtFamilyType;
                             }
-                            catch (Exception)
+                            catch (Exception e)
                             {
+                                throw new Exception("GenerateExport::RunExport : Cannot set current type \"" + variant.Name + "\" : " + e.Message);
                             }
                             rvtTransaction.Commit();
                         }
