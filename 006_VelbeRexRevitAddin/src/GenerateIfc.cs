@@ -11,7 +11,8 @@ namespace VelbeRex.Revit.Addin
     {
         /// <summary>
         /// Loads the family into a new imperial project, places an instance only of the family's
-        /// current type, and exports IFC2x3 filtered by the family's first non-template 3D view.
+        /// current type, and exports IFC2x3 filtered by the project's first non-template 3D view,
+        /// if it has one.
         /// </summary>
         public void Export(UIApplication inApplication, Document inRevitFamily, string inExportFolder, string inFileNameNoExtension, ref GenerateExportTools inOutGenerateExportTools, string inModelFilePath, bool previewVisibility)
         {
@@ -46,8 +47,8 @@ namespace VelbeRex.Revit.Addin
                     }
                     projectDocument.Regenerate();
 
-                    //On récupère la vue 3D du document de base, elle sert de filtre lors de l'export
-                    View3D view3D = Get3dView(inRevitFamily);
+                    //On récupère la vue 3D du document projet, elle sert de filtre lors de l'export
+                    View3D view3D = Get3dView(projectDocument);
 
                     //On crée les options d'exports
                     IFCExportOptions ifcExportOptions = new IFCExportOptions();
@@ -56,9 +57,10 @@ namespace VelbeRex.Revit.Addin
                     ifcExportOptions.SpaceBoundaryLevel = 0;
                     ifcExportOptions.WallAndColumnSplitting = false;
                     ifcExportOptions.AddOption("ExportInternalRevitPropertySets", "true");
-                    // If the family has no non-template 3D view, view3D is null and this line
-                    // throws.
-                    ifcExportOptions.FilterViewId = view3D.Id;
+                    // A new project may have no 3D view; the export then holds the whole
+                    // project, which is the one placed instance.
+                    if (view3D != null)
+                        ifcExportOptions.FilterViewId = view3D.Id;
                     //On export l'IFC
                     projectDocument.Export(inExportFolder, inFileNameNoExtension + ".ifc", ifcExportOptions);
 
