@@ -82,10 +82,10 @@ namespace VelbeRex.Revit.Addin
                                 objectPreview.Save(ms, ImageFormat.Jpeg);
                                 imgData = Convert.ToBase64String(ms.ToArray());
                             }
-                            // The preview is written beside the file as a .preview, by swapping
-                            // ".rfa" anywhere in the path; the file is opened to append, so a
+                            // The preview is written beside the file as a .preview, by replacing
+                            // the file's extension; the file is opened to append, so a
                             // second run adds to an existing file.
-                            using (System.IO.StreamWriter sw = new System.IO.StreamWriter(currentObject.Replace(".rfa", ".preview"), true, Encoding.Unicode))
+                            using (System.IO.StreamWriter sw = new System.IO.StreamWriter(Path.ChangeExtension(currentObject, ".preview"), true, Encoding.Unicode))
                             {
                                 sw.Write(imgData);
                                 sw.Close();
