@@ -735,8 +735,8 @@ namespace VelbeRex.Revit.Addin
                 }
             }
 
-            // The edit scope is started only when an appearance asset exists, but it is always
-            // committed inside the transaction.
+            // The edit scope is started and committed only when an appearance asset exists, inside
+            // the transaction.
             var appearanceAssetElem = material.Document.GetElement(material.AppearanceAssetId) as AppearanceAssetElement;
 
             using (Transaction t = new Transaction(material.Document, "Change material bitmaps paths"))
@@ -798,7 +798,8 @@ namespace VelbeRex.Revit.Addin
                         }
                     }
                     // The edit scope must be committed before its enclosing transaction.
-                    editScope.Commit(true);
+                    if (appearanceAssetElem != null)
+                        editScope.Commit(true);
                 }
                 t.Commit();
             }
