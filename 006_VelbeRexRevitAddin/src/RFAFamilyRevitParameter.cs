@@ -252,8 +252,8 @@ namespace VelbeRex.Revit.Addin
                     int storedValueParseResult;
                     var storedValueIsInt = int.TryParse(VelbeRexProperty.InternalValue, out storedValueParseResult);
 
-                    // Both strings must parse as integers to compare them. Otherwise 0 is written:
-                    // for example, inValue "abc" or an empty stored value both give 0.
+                    // Both strings must parse as integers to compare them. Otherwise a parsed inValue
+                    // is written as is, and an unparsable inValue such as "abc" gives 0.
                     var shouldSet = storedValueIsInt && valueIsInt;
 
                     if (shouldSet)
@@ -268,7 +268,7 @@ namespace VelbeRex.Revit.Addin
                     }
                     else
                     {
-                        mRvtDocument.FamilyManager.Set(mRvtParameter, 0);
+                        mRvtDocument.FamilyManager.Set(mRvtParameter, valueIsInt ? valueParseResult : 0);
                     }
                     
                     break;
