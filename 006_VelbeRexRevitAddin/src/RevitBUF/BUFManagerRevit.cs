@@ -89,6 +89,7 @@ namespace VelbeRex.Revit.Addin.RevitBUF
                 string msg = ex.Message;
                 tempResult.ErrorMessage = msg;
                 tempResult.Success = false;
+                result.AddModel(tempResult);
                 return tempModel;
 
             }
@@ -240,9 +241,9 @@ namespace VelbeRex.Revit.Addin.RevitBUF
                             ForgeTypeId requiredUnit = SharedTorveLor.Tools.Auxiliary.UnitManagerTC.GetForgeTypeIdForSpecAndUnit(specUnitCombination);
                             // The numeric value is stored in Revit internal units. For example,
                             // 1000 in millimetres becomes about 3.28 feet. If no unit matches, the
-                            // raw text is kept. The converted number is written with ToString() in
-                            // the current culture.
-                            value = (requiredUnit != null && requiredUnit.IsValidObject) ? UnitUtils.ConvertToInternalUnits(numericValue, requiredUnit).ToString() : displayValueValue;
+                            // raw text is kept. The converted number is written in the invariant
+                            // culture.
+                            value = (requiredUnit != null && requiredUnit.IsValidObject) ? UnitUtils.ConvertToInternalUnits(numericValue, requiredUnit).ToString(CultureInfo.InvariantCulture) : displayValueValue;
                         }
                         else
                         {
@@ -427,6 +428,7 @@ namespace VelbeRex.Revit.Addin.RevitBUF
             }
 
             var files = Directory.GetFiles(modelsPath);
+            bool anyRejected = false;
 
             foreach (string file in files)
             {
@@ -463,6 +465,7 @@ namespace VelbeRex.Revit.Addin.RevitBUF
                     {
                         doc.Close(false);
                         result.Success = false;
+                        anyRejected = true;
                         continue;
                     }
                     obj = lobjects.FirstOrDefault();
@@ -476,9 +479,9 @@ namespace VelbeRex.Revit.Addin.RevitBUF
 
                 List<BaseRevitVariant> typesList = obj.GetAvailablesTypes();
 
-                // Success is reset to true for each file, so the reported status reflects only the
-                // last file processed.
-                result.Success = true;
+                // Success is set for each file and stays false once a project file has been
+                // rejected.
+                result.Success = !anyRejected;
                 try
                 {
                     using (Transaction t = new Transaction(doc))
