@@ -25,9 +25,9 @@ namespace VelbeRex.Revit.Addin
                     throw new NotSupportedException("File is not a structured storage file");
                 }
                 var basicFileInfo = GetRawBasicFileInfo(pathToRevitFile);
-                // The stream is decoded as big-endian UTF-16 and split into entries on NUL and
+                // The stream is decoded as little-endian UTF-16 and split into entries on NUL and
                 // CRLF.
-                var basicFileInfoStrings = Encoding.BigEndianUnicode.GetString(basicFileInfo).Split(
+                var basicFileInfoStrings = Encoding.Unicode.GetString(basicFileInfo).Split(
                     new[] { "\0", "\r\n" },
                     StringSplitOptions.RemoveEmptyEntries);
                 foreach(var curInfoString in basicFileInfoStrings)
