@@ -292,9 +292,12 @@ namespace VelbeRex.Revit.Addin
 				// sources overwrite earlier ones.
 				if (DefaultSystemFamilyRevitObject.GetCategoryAndFamilyNameFromUbo(inBacObjectCreation, out rvtCategory, out rvtFamName))
 			{ 
-					// TryParse leaves the category at its default on failure, which is only
-					// INVALID if that enum value is zero; the check below relies on that.
-					Enum.TryParse(rvtCategory, out rvtBuiltinCategory);
+					// TryParse leaves the category at its default on failure, so it is set back
+					// to INVALID then; the check below relies on that.
+					if (!Enum.TryParse(rvtCategory, out rvtBuiltinCategory))
+					{
+						rvtBuiltinCategory = BuiltInCategory.INVALID;
+					}
 					rvtFamilyName = rvtFamName;
 				}
 				if(rvtBuiltinCategory == BuiltInCategory.INVALID || String.IsNullOrWhiteSpace(rvtFamilyName))
@@ -563,6 +566,8 @@ namespace VelbeRex.Revit.Addin
 				return;
 			}
 
+			mMaterialToInstances.Clear();
+
 			foreach (Element rvtElement in new FilteredElementCollector(inRvtProjectDocument).WhereElementIsNotElementType().ToElements())
 			{
 				if (rvtElement.Category != null)
@@ -592,10 +597,8 @@ namespace VelbeRex.Revit.Addin
 
 							foreach (ElementId materialId in rvtElement.GetMaterialIds(false))
 							{
-								// mMaterialToInstances is static and never cleared here, so a
-								// second pass over the same or another document adds to the lists
-								// built before and a material id can list an instance more than
-								// once.
+								// mMaterialToInstances is static and is cleared at the start of
+								// each pass, so it only holds instances of the current document.
 								if (!mMaterialToInstances.ContainsKey(materialId))
 								{
 									mMaterialToInstances[materialId] = new List<ElementId>() { rvtElement.Id };
