@@ -39,7 +39,7 @@ namespace VelbeRex.Revit.Addin
       {
         try
         {
-          Autodesk.Revit.UI.Selection.Selection selection = uiApp.ActiveUIDocument.Selection;
+          Autodesk.Revit.UI.Selection.Selection selection = new UIDocument(db).Selection;
           List<ElementId> ids = new List<ElementId>();
           foreach(string id in mSignal.ObjectIs)
           {
@@ -47,8 +47,7 @@ namespace VelbeRex.Revit.Addin
             // the user, and nothing is selected.
             ids.Add(new ElementId(Int32.Parse(id)));
           }
-          // The selection is set on the active UI document, which may not be the document looked
-          // up above.
+          // The selection is set on the UI document of the document looked up above.
           selection.SetElementIds(ids);
         }
         catch (BACFileToRecentException e)

@@ -195,6 +195,7 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
+        public UIDocument(Autodesk.Revit.DB.Document document) { Document = document; }
         public Autodesk.Revit.DB.Document Document { get; }
         public UIApplication Application { get; }
         public Autodesk.Revit.UI.Selection.Selection Selection { get; }
