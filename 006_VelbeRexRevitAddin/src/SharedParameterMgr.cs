@@ -179,6 +179,10 @@ namespace VelbeRex.Revit.Addin
             {
                 Enum.TryParse(inVelbeRexProperty.CAOParameterGroup, out lParameterGroup);
             }
+            if (lParamDef == null)
+            {
+                return null;
+            }
             return inRevitObject.CreateSharedParameter(inRvtApplication,
                                                        lParamDef.Name,
                                                        lSharedParamFile,
