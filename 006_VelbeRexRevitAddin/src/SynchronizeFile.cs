@@ -84,7 +84,10 @@ namespace VelbeRex.Revit.Addin
                     var tempGeneratedMedia = Path.Combine(tempExportFolder, exportFilename + ext);
                     if (revitObject.IsSystemFamily)
                     {
-                        SaveSystemFamilyFile(uiApp, revitObject as DefaultSystemFamilyRevitObject, inObject, tempGeneratedMedia);
+                        if (!SaveSystemFamilyFile(uiApp, revitObject as DefaultSystemFamilyRevitObject, inObject, tempGeneratedMedia))
+                        {
+                            throw new Exception("Synchronize::Run : Saving the system family file failed for object " + inObject.ModelPath);
+                        }
                     }
                     else
                     {
@@ -133,8 +136,8 @@ namespace VelbeRex.Revit.Addin
 
         /// <summary>
         /// Copies the system family type and/or element into a new blank project and saves it to
-        /// inModelPath. It returns false only when creating, copying or committing throws. SaveAs
-        /// and Close errors are swallowed, so true does not prove the file was written.
+        /// inModelPath. It returns false when creating, copying, committing or saving throws; the
+        /// InvalidOperationException with which Revit closes this document itself is swallowed.
         /// </summary>
         public bool SaveSystemFamilyFile(Autodesk.Revit.UI.UIApplication uiApp, DefaultSystemFamilyRevitObject inRevitSystemFamily, BACObjectCreation inObject, string inModelPath)
         {
@@ -230,7 +233,9 @@ namespace VelbeRex.Revit.Addin
                 }
                 catch
                 {
-                    // do nothing, even not logging
+                    // The save failed: report it and release the document
+                    retval = false;
+                    newDoc.Close(false);
                 }
             }
             catch (Exception )
