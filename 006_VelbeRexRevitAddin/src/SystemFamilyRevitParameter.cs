@@ -154,9 +154,9 @@ namespace VelbeRex.Revit.Addin
                     }
                     if (lValue.Length == 0 || lStoredValueDouble != lValueDouble)
                     {
-                        // The string is passed to Set here, not lValueDouble, so the Double branch
-                        // compares numbers but writes text.
-                        mRvtParameter.Set(inValue);
+                        // The parsed number is passed to Set here, so the Double branch compares
+                        // and writes numbers.
+                        mRvtParameter.Set(lValueDouble);
                     }
                     break;
                 case StorageType.Integer:
