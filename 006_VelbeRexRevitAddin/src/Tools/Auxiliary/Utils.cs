@@ -70,7 +70,7 @@ namespace VelbeRex.Revit.Addin.Tools.Auxiliary
 
         public static void CreateActiveViewIdsFile(this UIDocument uiDoc)
         {
-            List<Element> elements = new FilteredElementCollector(uiDoc.Document, uiDoc.Document.ActiveView.Id).Cast<Element>().ToList();
+            List<Element> elements = new FilteredElementCollector(uiDoc.Document, uiDoc.Document.ActiveView.Id).WhereElementIsNotElementType().Cast<Element>().ToList();
             string content = "";
             foreach (Element element in elements)
             {
