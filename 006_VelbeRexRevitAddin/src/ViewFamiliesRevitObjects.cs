@@ -421,6 +421,9 @@ namespace VelbeRex.Revit.Addin
                 return lParams;
             }
 
+            if (this.mViewSchedule == null)
+                return lParams;
+
             ScheduleDefinition lSchedDef = this.mViewSchedule.Definition;
             Category lCat = Category.GetCategory(this.RvtDocument, lSchedDef.CategoryId);
             // A schedule whose category is unknown yields an empty list, and that list is not
