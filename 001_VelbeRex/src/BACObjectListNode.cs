@@ -105,11 +105,12 @@ namespace VelbeRex
             return mCollection.Find( match);
         }
         /// <summary>
-        /// Native clear only; the local snapshot keeps its old entries.
+        /// Clears natively and empties the local snapshot as well.
         /// </summary>
         public void Clear ()
         {
             mObjectNodeWrapper.GetType().GetMethod("ClearChilds").Invoke(mObjectNodeWrapper, null);
+            mCollection.Clear();
         }
     }
 
