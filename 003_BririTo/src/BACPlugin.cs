@@ -282,10 +282,13 @@ namespace BririTo
             // Document.Id is expected to be a Rhino runtime serial number in decimal. uint.Parse
             // throws on anything else, including empty or negative text.
             RhinoDoc outDoc = RhinoDoc.FromRuntimeSerialNumber(uint.Parse(inSignal.Document.Id));
-            // When no open document has that serial number, nothing is queued and the handler
-            // simply returns.
+            // When no open document has that serial number, nothing is queued and the signal
+            // is marked done at once.
             if (outDoc == null)
+            {
+                inSignal.Done();
                 return;
+            }
 
             GetDocumentObjectsTask task = new GetDocumentObjectsTask(inSignal);
             BririTo.Instance.TaskProcessor.AddTask(task); 

@@ -122,15 +122,28 @@ namespace VelbeRex.Tests
         {
             StartRhino();
             uint doc = RhinoDoc.ActiveDoc.RuntimeSerialNumber;
+            // Read first: the plug-in makes its processor on first use, and the engine's thread
+            // must not make a second one at the same moment.
+            var queue = (System.Collections.ICollection)typeof(BririTo.TaskProcessor)
+                .GetField("mTaskQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PlugIn.TaskProcessor);
 
             // The call BACUpload makes (the command reads the selection in a method naming WPF).
             PlugIn.mMgr.Upload(doc.ToString(), new string[0]);
 
             // Not idling: the queued task would run, and its body names WPF.
-            var queue = (System.Collections.ICollection)typeof(BririTo.TaskProcessor)
-                .GetField("mTaskQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(PlugIn.TaskProcessor);
             Assert.True(WaitFor(() => queue.Count == 1, idle: false));
             Assert.Equal("GetDocumentObjectsTask-" + doc, queue.Cast<BririTo.Task>().Single().Id());
+        }
+
+        [Fact]
+        public void UploadRequest_ForADocumentNotOpen_IsAnsweredAtOnce()
+        {
+            StartRhino();
+            string closed = (RhinoDoc.ActiveDoc.RuntimeSerialNumber + 1).ToString();
+
+            PlugIn.mMgr.Upload(closed, new string[0]);
+
+            Assert.True(WaitFor(() => Log().Contains("Warning: Upload: no object to publish Document=" + closed), idle: false));
         }
 
         [Fact]
