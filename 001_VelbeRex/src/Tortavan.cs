@@ -20,7 +20,7 @@ namespace VelbeRex
         /// Set by Create and cleared by Destroy or a failed Create; Instance returns it, so only
         /// one manager is reachable at a time.
         /// </summary>
-        private static TortaVan mSyngloton;
+        private static TortaVan mSingleton;
 
         // Methods that must be implemented by client app.
         public BACCallback mCallback; // This object must stay alive until app has shutdown
@@ -106,20 +106,20 @@ namespace VelbeRex
                 {
                     // Every event must be bound before the native manager is created, as it may
                     // raise EngineIsReady or other signals during Create.
-                    mSyngloton = new TortaVan();
-                    mSyngloton.BindEvents(tortavanCB, "BacEngineIsReady_wrapper", "EngineIsReady");
-                    mSyngloton.BindEvents(tortavanCB, "BacEngineRequestQuit_wrapper", "EngineRequestQuit");
-                    mSyngloton.BindEvents(tortavanCB, "BacEngineSignalCommandFinished_wrapper", "EngineSignalCommandFinished");
-                    mSyngloton.BindEvents(tortavanCB, "GetDocumentObjects_wrapper", "GetDocumentObjects");
-                    mSyngloton.BindEvents(tortavanCB, "GetObjectPropertiesAndVariants_wrapper", "GetObjectPropertiesAndVariants");
-                    mSyngloton.BindEvents(tortavanCB, "GetObjectModel_wrapper", "GetObjectModel");
-                    mSyngloton.BindEvents(tortavanCB, "DownloadIsReady_wrapper", "DownloadIsReady");
-                    mSyngloton.BindEvents(tortavanCB, "ObjectUpdateAvailables_wrapper", "ObjectUpdateAvailables");
-                    mSyngloton.BindEvents(tortavanCB, "GetModelInfo_wrapper", "GetModelInfo");
-                    mSyngloton.BindEvents(tortavanCB, "GetModelPreview_wrapper", "GetModelPreview");
-                    mSyngloton.BindEvents(tortavanCB, "GenericSignal_wrapper", "GenericSignal");
-                    mSyngloton.BindEvents(tortavanCB, "GetModelToSynchronised_wrapper", "GetModelToSynchronised");
-                    mSyngloton.BindEvents(tortavanCB, "SelectObjectInstancesSignal_wrapper", "SelectObjectInstances");
+                    mSingleton = new TortaVan();
+                    mSingleton.BindEvents(tortavanCB, "BacEngineIsReady_wrapper", "EngineIsReady");
+                    mSingleton.BindEvents(tortavanCB, "BacEngineRequestQuit_wrapper", "EngineRequestQuit");
+                    mSingleton.BindEvents(tortavanCB, "BacEngineSignalCommandFinished_wrapper", "EngineSignalCommandFinished");
+                    mSingleton.BindEvents(tortavanCB, "GetDocumentObjects_wrapper", "GetDocumentObjects");
+                    mSingleton.BindEvents(tortavanCB, "GetObjectPropertiesAndVariants_wrapper", "GetObjectPropertiesAndVariants");
+                    mSingleton.BindEvents(tortavanCB, "GetObjectModel_wrapper", "GetObjectModel");
+                    mSingleton.BindEvents(tortavanCB, "DownloadIsReady_wrapper", "DownloadIsReady");
+                    mSingleton.BindEvents(tortavanCB, "ObjectUpdateAvailables_wrapper", "ObjectUpdateAvailables");
+                    mSingleton.BindEvents(tortavanCB, "GetModelInfo_wrapper", "GetModelInfo");
+                    mSingleton.BindEvents(tortavanCB, "GetModelPreview_wrapper", "GetModelPreview");
+                    mSingleton.BindEvents(tortavanCB, "GenericSignal_wrapper", "GenericSignal");
+                    mSingleton.BindEvents(tortavanCB, "GetModelToSynchronised_wrapper", "GetModelToSynchronised");
+                    mSingleton.BindEvents(tortavanCB, "SelectObjectInstancesSignal_wrapper", "SelectObjectInstances");
 
                     // Create the tortavan core component
                     for (int i = 0; i < bacTypes.Count(); i++)
@@ -134,13 +134,13 @@ namespace VelbeRex
                             if (meth_info == null)
                                 break;
 
-                            mSyngloton.mCallback = inCallback;
+                            mSingleton.mCallback = inCallback;
                             // Argument order must match the native Create: callback object, CAO,
                             // version, language code.
-                            mSyngloton.mWrapper = meth_info.Invoke(null, new object[] { tortavanCB, inCAO, inVersion, inLanguageCode });
+                            mSingleton.mWrapper = meth_info.Invoke(null, new object[] { tortavanCB, inCAO, inVersion, inLanguageCode });
                             // Kept referenced so the callback object and its bound handlers stay
                             // alive for as long as the manager.
-                            mSyngloton.mCallbackCBWrapper = tortavanCB;
+                            mSingleton.mCallbackCBWrapper = tortavanCB;
 
                             // initialise the localization too
                             for (int j = 0; j < bacTypes.Count(); j++)
@@ -155,20 +155,20 @@ namespace VelbeRex
                                 }
                             }
 
-                            return mSyngloton;
+                            return mSingleton;
                         }
                     }
                 }
             }
             // Reached when the callback type, IBACMgr or its Create is missing; clears any
             // half-built singleton so Instance returns null.
-            mSyngloton = null;
+            mSingleton = null;
             return null;
         }
 
         public static TortaVan Instance
         {
-            get { return mSyngloton; }
+            get { return mSingleton; }
         }
 
         // The actual CaoConfiguration class is part of the C++ code provided by the manager, it's a little fake class containing only
@@ -200,7 +200,7 @@ namespace VelbeRex
 
             // After Destroy, Instance is null but this object still holds mWrapper; further calls
             // on it go to a destroyed native manager.
-            mSyngloton = null;
+            mSingleton = null;
         }
 
         // Called when data model can't be loaded. Exemple : there is no active Social ID.
