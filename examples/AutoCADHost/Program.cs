@@ -33,7 +33,7 @@ namespace AutoCADHost
 
             int logged = EngineLog().Count();
             string folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-            string plugInFolder = Path.Combine(folder, "..", "..", "..", "..", "..", "002_AutoCAD", "bin", new DirectoryInfo(folder).Parent.Name, "net48");
+            string plugInFolder = Path.Combine(folder, "..", "..", "..", "..", "..", "AutoCAD", "bin", new DirectoryInfo(folder).Parent.Name, "net48");
             IExtensionApplication plugIn = StandInHost.LoadExtension(Path.GetFullPath(Path.Combine(plugInFolder, "VelbeRex.AutoCAD.dll")));
             // The ribbon tab's title and an image, read from the plug-in's resources as its ribbon reads them
             // (the tab itself is WPF, which Mono lacks).

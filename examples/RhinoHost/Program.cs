@@ -1,4 +1,4 @@
-// Plays Rhino for the plug-in 003_BririTo: loads BririTo.dll as Rhino loads a plug-in, opens a
+// Plays Rhino for the plug-in BririTo: loads BririTo.dll as Rhino loads a plug-in, opens a
 // document with a few named objects (two selected), runs the command named on the command line,
 // then raises Rhino's idle event until the plug-in's task queue stays empty, and prints what the
 // engine stand-in received (its log).
