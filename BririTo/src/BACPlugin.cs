@@ -598,7 +598,7 @@ namespace BririTo
                         RhinoTools.SetUserStringAttribute(inserted, Definitions.sBACRevision, curBACObject.BACRevision);
 
                         // Set Variant Id
-                        // PHD2-211 : Check if a Variant exists (depends on object insiode BAC browser)
+                        // Check if a Variant exists (depends on object inside BAC browser)
                         if (curBACObject.Variants.Count > 0)
                         {
                             // Only the first variant's Id is stored, and the attribute is set only
@@ -618,7 +618,7 @@ namespace BririTo
                             // GetDocumentObjectsTask put into CAOId.
                             if (curRhinoObject.Id.ToString() == curBACObject.CaoID)
                             {
-                                // PHD2-176 if reloaded from MSAccess : confirm on nothing trick
+                                // If reloaded from MSAccess : confirm on nothing trick
                                 if ((curBACObject.BACId != "0") && (curBACObject.BACId != "")) 
                                 { 
                                     // Set Id/ModelId/Version 
@@ -626,7 +626,7 @@ namespace BririTo
                                     RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACModelId, curBACObject.BACModelId);
                                     RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACRevision, curBACObject.BACRevision);
 
-                                    // PHD2-211 : Check if a Variant exists (depends on object inside BAC browser)
+                                    // Check if a Variant exists (depends on object inside BAC browser)
                                     if (curBACObject.Variants.Count > 0)
                                     {
                                         string variantMappingKey = curBACObject.Variants[0].Id;
@@ -649,7 +649,7 @@ namespace BririTo
                                 RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACModelId, curBACObject.BACModelId);
                                 RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACRevision, curBACObject.BACRevision);
 
-                                // PHD2-211 : Check if a Variant exists (depends on object inside BAC browser)
+                                // Check if a Variant exists (depends on object inside BAC browser)
                                 if (curBACObject.Variants.Count > 0)
                                 {
                                     string variantMappingKey = curBACObject.Variants[0].Id;
@@ -674,7 +674,7 @@ namespace BririTo
                                 RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACModelId, curBACObject.BACModelId);
                                 RhinoTools.SetUserStringAttribute(curRhinoObject, Definitions.sBACRevision, curBACObject.BACRevision);
 
-                                // PHD2-211 : Check if a Variant exists (depends on object inside BAC browser)
+                                // Check if a Variant exists (depends on object inside BAC browser)
                                 if (curBACObject.Variants.Count > 0)
                                 {
                                     string variantMappingKey = curBACObject.Variants[0].Id;

@@ -102,7 +102,7 @@ namespace VelbeRex.Revit.Addin
             if (inVelbeRexProperty.Value != null)
                 lValue = inVelbeRexProperty.Value;
             // Read-only and formula-driven parameters are left untouched unless forceValue is set.
-            if (!forceValue) // PP-77 we should not modify the ReadOnly parameter
+            if (!forceValue) // we should not modify the ReadOnly parameter
             {
                 if (this.VelbeRexProperty.IsDeterminedByFormula || this.VelbeRexProperty.IsReadOnly)
                 {

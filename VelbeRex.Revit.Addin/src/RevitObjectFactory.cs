@@ -188,7 +188,7 @@ namespace VelbeRex.Revit.Addin
 
 			return new RFAFamilyRevitObject(inFamilyDocument);
 		}
-		public static BaseRevitObject MakeRevitObject( string inFamilyFile, Autodesk.Revit.ApplicationServices.Application inRvtApplication ) // not used expect if step 15 fails (?)
+		public static BaseRevitObject MakeRevitObject( string inFamilyFile, Autodesk.Revit.ApplicationServices.Application inRvtApplication )
 		{
 			try 
 			{
