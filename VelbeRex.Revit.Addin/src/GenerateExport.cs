@@ -203,9 +203,9 @@ namespace VelbeRex.Revit.Addin
                     }
                 }
 
-                // Status 200 means the loop finished; individual exporters can still set
+                // SUCCESS means the loop finished; individual exporters can still set
                 // mHasFailures, which suppresses the success message.
-                generateExportTools.Status = 200;
+                generateExportTools.Status = GenerateExportTools.SUCCESS;
 
                 if (!generateExportTools.mHasFailures)
                 {
@@ -215,7 +215,7 @@ namespace VelbeRex.Revit.Addin
             catch (Exception e)
             {
                 generateExportTools.AddLogMessage(e.Message);
-                generateExportTools.Status = 599;
+                generateExportTools.Status = GenerateExportTools.ERROR_OTHER;
             }
             finally
             {

@@ -96,21 +96,19 @@ namespace VelbeRex.Revit.Addin
 
                     // The object is closed only on this success path.
                     revitObject.Close();
-                    // Status codes: 200 means success, 505 means the smart download returned
-                    // false, and 599 means an exception was thrown.
-                    generateExportTools.Status = 200;
+                    generateExportTools.Status = GenerateExportTools.SUCCESS;
                     generateExportTools.AddLogMessage("Successfull conversion of : " + exportFilename + ext);
                 }
                 else
                 {
-                    generateExportTools.Status = 505;
+                    generateExportTools.Status = GenerateExportTools.ERROR_SMARTDOWNLOAD_FAILED;
                     generateExportTools.AddLogMessage("Smart download failed for object " + inObject.ModelPath);
                 }
             }
             catch (Exception ex)
             {
                 generateExportTools.AddLogMessage(ex.ToString());
-                generateExportTools.Status = 599;
+                generateExportTools.Status = GenerateExportTools.ERROR_OTHER;
             }
             finally
             {

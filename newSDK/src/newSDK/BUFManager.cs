@@ -211,7 +211,7 @@ namespace newSDK
                 {
                     Name = document.Name,
                     Path = file,
-                    Status = BaseBimObjectBUFResult.statusType[0]
+                    Status = BaseBimObjectBUFResult.StatusInitial
                 });
             }
             return documents;
@@ -236,7 +236,7 @@ namespace newSDK
                 {
                     Name = image.Name,
                     Path = file,
-                    Status = BaseBimObjectBUFResult.statusType[0]
+                    Status = BaseBimObjectBUFResult.StatusInitial
                 });
             }
             // Sorted by file name only after the result entries were added, so Files keeps
