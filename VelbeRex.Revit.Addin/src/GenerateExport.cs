@@ -79,9 +79,9 @@ namespace VelbeRex.Revit.Addin
                 //Report part
                 generateExportTools.Filename = Path.Combine(lExportFolder, lExportFileName + ".log");
 
-                string reinMdlPath = inObject.ModelPath;
+                string modelFilePath = inObject.ModelPath;
 
-                if (!IsFileAcceptable(reinMdlPath))
+                if (!IsFileAcceptable(modelFilePath))
                     throw new Exception("GenerateExport::RunExport : Input Model file is not compatible with our export code.");
 
                 RFAFamilyRevitObject lFamilyData = inRevitObject as RFAFamilyRevitObject;
@@ -187,7 +187,7 @@ namespace VelbeRex.Revit.Addin
                                     break;
                                 case ".ifc":
                                     GenerateIfc gIfc = new GenerateIfc();
-                                    gIfc.Export(uiApp, lFamilyData.RvtDocument, lExportFolder, fileName, ref generateExportTools, reinMdlPath, previewVisibility);
+                                    gIfc.Export(uiApp, lFamilyData.RvtDocument, lExportFolder, fileName, ref generateExportTools, modelFilePath, previewVisibility);
                                     break;
                                 case ".sat":
                                     GenerateSat gSat = new GenerateSat();

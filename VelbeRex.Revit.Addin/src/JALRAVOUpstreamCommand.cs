@@ -113,15 +113,15 @@ namespace VelbeRex.Revit.Addin
 				}
 				else
 				{
-					List<string> jalravoIds = new List<string>();
+					List<string> definitionIds = new List<string>();
 					foreach (BaseRevitObject rvtO in rvtObjs)
 					{
-						if (jalravoIds.Contains(rvtO.RvtDefinitionId) == false)
-							jalravoIds.Add(rvtO.RvtDefinitionId);
+						if (definitionIds.Contains(rvtO.RvtDefinitionId) == false)
+							definitionIds.Add(rvtO.RvtDefinitionId);
 					}
 
 					GlobalApplication.sBacEngineMgr.DeveloperTools.StartGlobalCommand("Upstream");
-					GlobalApplication.sBacEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), jalravoIds.ToArray());
+					GlobalApplication.sBacEngineMgr.Upstream(RevitDocumentManager.GetDocumentId(doc), definitionIds.ToArray());
 				}
 			}
 

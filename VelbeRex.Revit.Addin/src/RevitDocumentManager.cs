@@ -392,8 +392,8 @@ namespace VelbeRex.Revit.Addin
                 var revitObject = RevitObjectFactory.MakeRevitObject(doc);
                 if (revitObject != null && revitObject.IsVelbeRexObject)
                 {
-                    var tset = revitObject as RFAFamilyRevitObject;
-                    FamilyTypeManagers.Add(GetDocumentId(doc), new RevitFamilyTypeManager(tset));
+                    var familyObject = revitObject as RFAFamilyRevitObject;
+                    FamilyTypeManagers.Add(GetDocumentId(doc), new RevitFamilyTypeManager(familyObject));
                 }
             }
             if (FamilyTypeManagers.ContainsKey(GetDocumentId(doc)))

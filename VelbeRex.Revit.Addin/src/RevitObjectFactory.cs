@@ -197,8 +197,8 @@ namespace VelbeRex.Revit.Addin
 			catch( Autodesk.Revit.Exceptions.InvalidOperationException invOpException)
 			{
 				string vFile = RevitFileInfo.GetRevitFileVersion(inFamilyFile);
-				string vMe = ExternalApplication.sControlledApp.ControlledApplication.VersionNumber;
-				throw new BACFileToRecentException( inFamilyFile, vMe, vFile, invOpException);
+				string vRunningVersion = ExternalApplication.sControlledApp.ControlledApplication.VersionNumber;
+				throw new BACFileToRecentException( inFamilyFile, vRunningVersion, vFile, invOpException);
 			}
 			catch
 			{
@@ -277,8 +277,8 @@ namespace VelbeRex.Revit.Addin
 				catch( Autodesk.Revit.Exceptions.InvalidOperationException invOpException)
 				{
 					string vFile = RevitFileInfo.GetRevitFileVersion(inRvtFilePath);
-					string vMe = ExternalApplication.sControlledApp.ControlledApplication.VersionNumber;
-					throw new BACFileToRecentException( inRvtFilePath, vMe, vFile, invOpException);
+					string vRunningVersion = ExternalApplication.sControlledApp.ControlledApplication.VersionNumber;
+					throw new BACFileToRecentException( inRvtFilePath, vRunningVersion, vFile, invOpException);
 				}
 				if (rvtDocument == null)
 				{

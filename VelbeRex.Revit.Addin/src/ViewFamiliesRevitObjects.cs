@@ -357,14 +357,14 @@ namespace VelbeRex.Revit.Addin
         /// </summary>
         private List<string> GetSheetNumbersDoc(Document doc)
         {
-            List<string> trueledger = new List<string>();
+            List<string> sheetNumbers = new List<string>();
             ElementClassFilter lfilter = new ElementClassFilter(typeof(ViewSheet));
            foreach(Element lsheet in new FilteredElementCollector(doc).WherePasses(lfilter).ToElements())
             {
                ViewSheet l = lsheet as ViewSheet;
-                trueledger.Add(l.SheetNumber);
+                sheetNumbers.Add(l.SheetNumber);
             }
-            return trueledger;
+            return sheetNumbers;
         }
 
         public override void FillUboDefinition(VelbeRex.BACObjectInfo inObjectInfo)

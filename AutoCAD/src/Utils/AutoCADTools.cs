@@ -787,10 +787,10 @@ namespace AutoCAD.Utils
                         // The block passed in may be open read-only or belong to another
                         // transaction, so it is reopened for write here before its icon is
                         // replaced.
-                        BlockTableRecord teste = (BlockTableRecord)tr.GetObject(block.ObjectId, OpenMode.ForWrite);
+                        BlockTableRecord blockRecord = (BlockTableRecord)tr.GetObject(block.ObjectId, OpenMode.ForWrite);
                         BitmapSource bitmapSource =
-                            (BitmapSource)CMLContentSearchPreviews.GetBlockTRThumbnail(teste);
-                        teste.PreviewIcon = ConvertToBitmap(bitmapSource);
+                            (BitmapSource)CMLContentSearchPreviews.GetBlockTRThumbnail(blockRecord);
+                        blockRecord.PreviewIcon = ConvertToBitmap(bitmapSource);
                         tr.Commit();
                     }
                 }

@@ -683,13 +683,13 @@ namespace VelbeRex.Revit.Addin.Drafter
                                                                                       Transform.Identity,
                                                                                       vCopyPasteOptions);
                 Autodesk.Revit.DB.Element vInstances = null;
-                Autodesk.Revit.DB.Element vAndType = null;
+                Autodesk.Revit.DB.Element vElementType = null;
                 foreach (ElementId vElemId in vElemIds2)
                 {
                     Autodesk.Revit.DB.Element vElem = vProjectDoc.GetElement(vElemId);
                     if (vElem is Autodesk.Revit.DB.ElementType)
                     {
-                        vAndType = ((Autodesk.Revit.DB.Element)vElem) as ElementType;
+                        vElementType = ((Autodesk.Revit.DB.Element)vElem) as ElementType;
                     }
                     else
                     {
@@ -699,16 +699,16 @@ namespace VelbeRex.Revit.Addin.Drafter
                 // The copied instance was needed only to bring the type across. It is deleted so
                 // only the type stays in the project. The last type and last instance copied are
                 // the ones used.
-                if (vInstances != null && vAndType != null)
+                if (vInstances != null && vElementType != null)
                 {
                     mUIApplication.ActiveUIDocument.Document.Delete(vInstances.Id);
                 }
                 vTrans.Commit();
                 // Placement is requested after the commit, and only when the active document can
                 // place that type.
-                if (vAndType != null && mUIApplication.ActiveUIDocument.CanPlaceElementType(vAndType as ElementType))
+                if (vElementType != null && mUIApplication.ActiveUIDocument.CanPlaceElementType(vElementType as ElementType))
                 {
-                    mUIApplication.ActiveUIDocument.PostRequestForElementTypePlacement(vAndType as ElementType);
+                    mUIApplication.ActiveUIDocument.PostRequestForElementTypePlacement(vElementType as ElementType);
                 }
             }
             catch (Exception e)
@@ -744,21 +744,21 @@ namespace VelbeRex.Revit.Addin.Drafter
             // Ticks are 100 ns units, so dividing by 10000 gives milliseconds, not seconds.
             // Example: 25,000,000 ticks / 10000 = 2,500 ms, so the thresholds 1000 and 3000 mean
             // one and three seconds.
-            long vSeconds = DateTime.Now.Ticks / 10000;
+            long vMilliseconds = DateTime.Now.Ticks / 10000;
             // The progress file is polled at most once a second however often the idle event
             // fires.
-            if (vSeconds - mLastIdleTime > 1000)
+            if (vMilliseconds - mLastIdleTime > 1000)
             {
-                mLastIdleTime = vSeconds;
+                mLastIdleTime = vMilliseconds;
 
                 // Execute periodic actions here
                 this.ManageProgression();
             }
             // The second timer refreshes the ribbon icon every three seconds and runs
             // independently of the first.
-            if (vSeconds - mLastIdleTime2 > 3000)
+            if (vMilliseconds - mLastIdleTime2 > 3000)
             {
-                mLastIdleTime2 = vSeconds;
+                mLastIdleTime2 = vMilliseconds;
                 // Execute periodic actions here
                 ExternalApplication.SetDrafterIcon(mUIApplication);
             }
