@@ -36,7 +36,7 @@ namespace BririTo
     {
       // Only the object's Id is used, so the answer comes from VisualARQ, not from the Rhino
       // object type.
-      return VisualARQ.Script.IsProduct(((RhinoObject) inRhinoObject).Id);
+      return VisualARQ.Script.IsProduct(inRhinoObject.Id);
     }
     /// <summary>
     ///  Converts VA.Parameter values (always double) to mm for Length, m2 for area and m3 for volume

@@ -246,7 +246,7 @@ namespace VelbeRex.Revit.Addin
                 if (mappingNode == null)
                 {
                     mappingNode = xmlDoc.CreateElement("Mapping");
-                    rootNode.AppendChild((XmlNode)mappingNode);
+                    rootNode.AppendChild(mappingNode);
                     XmlElement el1 = xmlDoc.CreateElement("Name");
                     mappingNode.AppendChild(el1);
                     XmlElement el2 = xmlDoc.CreateElement("Guid");

@@ -59,7 +59,7 @@ namespace VelbeRex.Revit.Addin
 
             // The definition id is the id of the owning family, not of the symbol, so every type
             // of one family shares the same definition id.
-            RvtDefinitionId = (inRvtFamilySymbol.Family as Element).Id.IntegerValue.ToString();
+            RvtDefinitionId = inRvtFamilySymbol.Family.Id.IntegerValue.ToString();
         }
 
         /// <summary>

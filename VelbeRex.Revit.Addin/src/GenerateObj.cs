@@ -68,7 +68,7 @@ namespace VelbeRex.Revit.Addin
             if (inRevitFamily != null)
             {
                 // On va maintenant chercher la vue 3D que nous allons exporter
-                View3D view3D = (View3D)Get3dView(inRevitFamily);
+                View3D view3D = Get3dView(inRevitFamily);
                 if (view3D != null)
                 {
                     // On crée maintenant le gestionnaire d'export

@@ -542,12 +542,12 @@ namespace AutoCAD.Utils
             using (document.LockDocument())
             {
                 LayerTableRecord layer =
-                    (LayerTableRecord)transaction.GetObject((ObjectId)layerTable[LayerName], OpenMode.ForRead);
+                    (LayerTableRecord)transaction.GetObject(layerTable[LayerName], OpenMode.ForRead);
 
                 if (layer.Name == LayerName && (layer.IsLocked != isLocked))
                 {
                     LayerTableRecord modifiableLayer = (LayerTableRecord)transaction.GetObject(
-                        (ObjectId)layerTable[LayerName], OpenMode.ForWrite);
+                        layerTable[LayerName], OpenMode.ForWrite);
                     modifiableLayer.IsLocked = isLocked;
 
                     RefreshLayerManager();

@@ -451,7 +451,7 @@ namespace VelbeRex.Revit.Addin.Drafter
         public void SetupDockablePane(DockablePaneProviderData data)
         {
             // Set up our content for the dockable pane
-            data.FrameworkElement = this as System.Windows.FrameworkElement;
+            data.FrameworkElement = this;
 
             // Set initial configuration state
             data.InitialState = new DockablePaneState();
@@ -689,7 +689,7 @@ namespace VelbeRex.Revit.Addin.Drafter
                     Autodesk.Revit.DB.Element vElem = vProjectDoc.GetElement(vElemId);
                     if (vElem is Autodesk.Revit.DB.ElementType)
                     {
-                        vElementType = ((Autodesk.Revit.DB.Element)vElem) as ElementType;
+                        vElementType = vElem as ElementType;
                     }
                     else
                     {
