@@ -265,8 +265,7 @@ namespace BririTo
     {
       bool loaded;
       bool loadProtected;
-      string pluginId = Definitions.sVisualArqPluginId;
-      bool found = PlugIn.PlugInExists(new Guid(pluginId), out loaded, out loadProtected);
+      bool found = PlugIn.PlugInExists(new Guid(Definitions.sVisualArqPluginId), out loaded, out loadProtected);
       if (found)
         found = VisualArqTools.IsVisualArqVersionOk();
 

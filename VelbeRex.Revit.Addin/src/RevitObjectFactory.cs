@@ -97,8 +97,7 @@ namespace VelbeRex.Revit.Addin
 				byte[] myByteArray = File.ReadAllBytes(path);
 				File.Delete(path);
 				sCurrentDocumentId = RevitDocumentManager.GetDocumentId(inRvtDocument);
-				string docBase64 = System.Convert.ToBase64String(myByteArray); 
-				return docBase64;
+				return System.Convert.ToBase64String(myByteArray);
 			}
 			return "";
 		}

@@ -410,8 +410,7 @@ namespace VelbeRex.Revit.Addin
                             inParameter.Set(lValueInt);
                             break;
                         default:
-                            string lDefaultValueString = inValue;
-                            inParameter.Set(lDefaultValueString);
+                            inParameter.Set(inValue);
                             break;
                     }
                 }
@@ -497,8 +496,7 @@ namespace VelbeRex.Revit.Addin
                                 doc.FamilyManager.Set(inParameter, lValueInt);
                                 break;
                             default:
-                                string lDefaultValueString = inValue;
-                                doc.FamilyManager.Set(inParameter, lDefaultValueString);
+                                doc.FamilyManager.Set(inParameter, inValue);
                                 break;
                         }
                     }

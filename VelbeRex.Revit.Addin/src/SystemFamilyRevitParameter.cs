@@ -177,8 +177,7 @@ namespace VelbeRex.Revit.Addin
                     }
                     break;
                 default:
-                    string lDefaultValueString = lValue;
-                    if (lValue.Length == 0 || lDefaultValueString != inValue)
+                    if (lValue.Length == 0 || lValue != inValue)
                     {
                         mRvtParameter.Set(inValue);
                     }

@@ -814,9 +814,7 @@ namespace AutoCAD.Utils
                 bitmap.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);
 
                 byte[] imageBytes = memoryStream.ToArray();
-                string base64String = Convert.ToBase64String(imageBytes);
-
-                return base64String;
+                return Convert.ToBase64String(imageBytes);
             }
         }
 

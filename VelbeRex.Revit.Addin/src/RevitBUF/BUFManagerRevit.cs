@@ -86,8 +86,7 @@ namespace VelbeRex.Revit.Addin.RevitBUF
 
             catch (Exception ex)
             {
-                string msg = ex.Message;
-                tempResult.ErrorMessage = msg;
+                tempResult.ErrorMessage = ex.Message;
                 tempResult.Success = false;
                 result.AddModel(tempResult);
                 return tempModel;
