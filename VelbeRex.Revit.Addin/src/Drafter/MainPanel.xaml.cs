@@ -741,10 +741,9 @@ namespace VelbeRex.Revit.Addin.Drafter
         // Operation idle state : heartbeat
         public void DrafterIdle()
         {
-            // Ticks are 100 ns units, so dividing by 10000 gives milliseconds, not seconds.
-            // Example: 25,000,000 ticks / 10000 = 2,500 ms, so the thresholds 1000 and 3000 mean
-            // one and three seconds.
-            long vMilliseconds = DateTime.Now.Ticks / 10000;
+            // Ticks are 100 ns units: 25,000,000 ticks are 2,500 ms, so the thresholds 1000 and
+            // 3000 mean one and three seconds.
+            long vMilliseconds = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
             // The progress file is polled at most once a second however often the idle event
             // fires.
             if (vMilliseconds - mLastIdleTime > 1000)
