@@ -307,8 +307,8 @@ namespace VelbeRex.Revit.Addin
 
             foreach (var key in FamilyTypeManagers.Keys)
             {
-                var fty = FamilyTypeManagers[key];
-                if (fty.RevitObject.RvtDocument.IsValidObject == false)
+                var typeManager = FamilyTypeManagers[key];
+                if (typeManager.RevitObject.RvtDocument.IsValidObject == false)
                 {
                     FamilyTypeManagers.Remove(key);
                     return;

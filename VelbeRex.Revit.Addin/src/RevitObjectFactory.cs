@@ -352,9 +352,9 @@ namespace VelbeRex.Revit.Addin
 					// both the category and the family name.
 					if(rvtBuiltinCategory == BuiltInCategory.INVALID || String.IsNullOrWhiteSpace(rvtFamilyName))
 					{
-						FilteredElementCollector ells = new FilteredElementCollector(rvtDocument).WhereElementIsElementType();
+						FilteredElementCollector elementTypes = new FilteredElementCollector(rvtDocument).WhereElementIsElementType();
 
-						foreach (Element rvtElement in ells)
+						foreach (Element rvtElement in elementTypes)
 						{
 							if( rvtElement is ElementType)
 							{
@@ -514,9 +514,9 @@ namespace VelbeRex.Revit.Addin
 			List<Family> usedFamilies = new List<Family>();
 
 			// instance
-			FilteredElementCollector ells = new FilteredElementCollector( inRvtProjectDocument ).WhereElementIsElementType();
+			FilteredElementCollector elementTypes = new FilteredElementCollector( inRvtProjectDocument ).WhereElementIsElementType();
 
-			foreach( Element rvtElement in ells.ToElements())
+			foreach( Element rvtElement in elementTypes.ToElements())
 			{
 				ElementType rvtElementType = rvtElement as ElementType;
 				if (rvtElementType != null)
