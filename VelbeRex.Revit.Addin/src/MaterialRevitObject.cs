@@ -796,10 +796,9 @@ namespace VelbeRex.Revit.Addin
                                 }
                             }
                         }
-                    }
-                    // The edit scope must be committed before its enclosing transaction.
-                    if (appearanceAssetElem != null)
+                        // The edit scope must be committed before its enclosing transaction.
                         editScope.Commit(true);
+                    }
                 }
                 t.Commit();
             }
