@@ -466,10 +466,9 @@ namespace VelbeRex
 		public static void GetModelToSynchronised_wrapper(object osender, object args)
         {
 			var signal = new BACGetModelToSynchronisedSignalCreator(osender);
-			// Unlike the other wrappers, this one has no fallback to Done() when there is no
-			// callback or no subscriber, so the engine's request reaches the host handler directly
-			// and the call depends on that handler being set.
-			TortaVan.Instance.mCallback.GetModelToSynchronised(signal);
+			if (TortaVan.Instance.mCallback==null || TortaVan.Instance.mCallback.GetModelToSynchronised==null)
+			   signal.Done();
+			else TortaVan.Instance.mCallback.GetModelToSynchronised(signal);
         }
 		public delegate void							GetModelToSynchronisedHandler(BACGetModelToSynchronisedSignal inSignal);
 

@@ -310,7 +310,8 @@ namespace VelbeRex.Tests
             public uint GetObjectsNbr() { return (uint)Paths.Length; }
             public string GetPath(uint inIndex) { return Paths[inIndex]; }
             public void SetObjectToSynchro(uint inIndex, string inPath) { Marked[inIndex] = inPath; }
-            public void Done(string inError) { }
+            public bool Answered;
+            public void Done(string inError) { Answered = true; }
         }
 
         [Fact]
@@ -323,6 +324,17 @@ namespace VelbeRex.Tests
             BACCallback.GetModelToSynchronised_wrapper(request, "GetModelToSynchronised");
 
             Assert.Equal(new Dictionary<uint, string> { { 0, "a.dwg" }, { 2, "c.dwg" } }, request.Marked);
+        }
+
+        [Fact]
+        public void ASynchroniseRequestWithNoHostHandlerIsAnsweredAtOnce()
+        {
+            Create();
+            var request = new SynchroRequest { Paths = new[] { "a.dwg" } };
+
+            BACCallback.GetModelToSynchronised_wrapper(request, "GetModelToSynchronised");
+
+            Assert.True(request.Answered);
         }
     }
 }
