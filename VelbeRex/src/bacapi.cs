@@ -661,13 +661,13 @@ namespace VelbeRex
 		    }
 		}
 
-		/// <summary>
-		/// This always goes through reflection, so in common mode it fails, because Dictionary has
-		/// no ReplaceCustomData method.
-		/// </summary>
 		public void					ReplaceCustomData(string inName, string inValue)
 		{
-			mWrapper.GetType().GetMethod("ReplaceCustomData").Invoke(mWrapper, new object[]{inName, inValue});
+		    if(_isCommon) {
+		        (mWrapper as Dictionary<string, string>)[inName] = inValue;
+		    } else {
+			    mWrapper.GetType().GetMethod("ReplaceCustomData").Invoke(mWrapper, new object[]{inName, inValue});
+		    }
 		}
 	}
 	internal class BACCustomDataCreator: BACCustomData

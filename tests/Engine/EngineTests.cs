@@ -336,5 +336,19 @@ namespace VelbeRex.Tests
 
             Assert.True(request.Answered);
         }
+
+        [Fact]
+        public void MappingDataReadFromACommonBundleCanBeReplaced()
+        {
+            SMVariantV4 variant = new SMVariantV4 { Id = 1, Name = "REF 1" };
+            variant.VariantValues.Add(new SMVariantValueV4 { PropertiesData = new SMVariantValueData { Name = "Width", SMPlatformSpecificCAOData = new SMPlatformSpecificCAOData { CAD_MappingType = "Family" } } });
+            SMBimObjectV4 bimObject = new SMBimObjectV4();
+            bimObject.Variants.Add(variant);
+            BACCustomData mapping = new BACObjectCreation(bimObject, true).Variants[0].Properties[0].PlatformSpecificCAOData;
+
+            mapping.ReplaceCustomData("CAD_MappingType", "System");
+
+            Assert.Equal("System", mapping.FindCustomData("CAD_MappingType"));
+        }
     }
 }
