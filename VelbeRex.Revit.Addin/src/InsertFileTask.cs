@@ -91,8 +91,10 @@ namespace VelbeRex.Revit.Addin
                         {
                             generateExportTools.mDontAllowQuit = true;
                         }
-                        // The handlers are added once per exported object but removed only once
-                        // after the loop, so each object adds another subscription.
+                        // Removed before they are added, so the handlers stay subscribed once
+                        // however many objects are exported.
+                        uiApp.Application.FailuresProcessing -= generateExportTools.TemporaryFailureProcessor;
+                        uiApp.DialogBoxShowing -= generateExportTools.TemporaryDialogBoxShowingManager;
                         uiApp.Application.FailuresProcessing += generateExportTools.TemporaryFailureProcessor;
                         uiApp.DialogBoxShowing += generateExportTools.TemporaryDialogBoxShowingManager;
                     }
