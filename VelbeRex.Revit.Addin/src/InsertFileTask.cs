@@ -74,121 +74,126 @@ namespace VelbeRex.Revit.Addin
             string sharedParamFileTempPath = SharedParameterMgr.CreateNewDefaultSharedParameterFile("");
 
             // Step 1: Loop throw the objects to download and create the selected objects
-            foreach (BACObjectCreation objCreation in mSignal.Objects)
+            try
             {
-                try
+                foreach (BACObjectCreation objCreation in mSignal.Objects)
                 {
-                    bool ghostFlag = true;
-                    // Exported objects are created without the ghost flag; every other download
-                    // type keeps it on.
-                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
-                        ghostFlag = false;
-                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
+                    try
                     {
-                        generateExportTools.mDontAllowQuit = false;
-                        if (objCreation.CustomData.FindCustomData("DontAllowQuit") != null &&
-                            objCreation.CustomData.FindCustomData("DontAllowQuit").ToLower() == "true")
-                        {
-                            generateExportTools.mDontAllowQuit = true;
-                        }
-                        // Removed before they are added, so the handlers stay subscribed once
-                        // however many objects are exported.
-                        uiApp.Application.FailuresProcessing -= generateExportTools.TemporaryFailureProcessor;
-                        uiApp.DialogBoxShowing -= generateExportTools.TemporaryDialogBoxShowingManager;
-                        uiApp.Application.FailuresProcessing += generateExportTools.TemporaryFailureProcessor;
-                        uiApp.DialogBoxShowing += generateExportTools.TemporaryDialogBoxShowingManager;
-                    }
-                    BaseRevitObject obj = RevitObjectFactory.MakeRevitObject(uiApp.ActiveUIDocument, objCreation, mSignal.Type, ghostFlag);
-                    if (obj != null)
-                    {
-                        obj.VelbeRexId = objCreation.BACId;
-                        obj.VelbeRexRevision = objCreation.BACRevision;
-                        obj.VelbeRexModelId = objCreation.BACModelId;
-
+                        bool ghostFlag = true;
+                        // Exported objects are created without the ghost flag; every other download
+                        // type keeps it on.
+                        if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
+                            ghostFlag = false;
                         if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
                         {
-                            try
+                            generateExportTools.mDontAllowQuit = false;
+                            if (objCreation.CustomData.FindCustomData("DontAllowQuit") != null &&
+                                objCreation.CustomData.FindCustomData("DontAllowQuit").ToLower() == "true")
                             {
-                                r_exportFormatParam = objCreation.CustomData.FindCustomData("ExportFormat");
-                                // The ExportFormat custom data picks the path: "sync"
-                                // synchronizes, "param" writes parameters and returns the ids and
-                                // path by ref, and anything else runs a plain export.
-                                if (r_exportFormatParam == "sync")
-                                {
-                                    SynchronizeFile sync = new SynchronizeFile();
-                                    sync.Run(uiApp, obj, objCreation, mSignal.Type, sharedParamFilePath, sharedParamFileTempPath, generateExportTools);
-                                }
-                                else if (r_exportFormatParam == "param")
-                                {
-                                    GenerateParam param = new GenerateParam();
-                                    param.Run(uiApp, obj, objCreation, mSignal.Type, sharedParamFilePath, sharedParamFileTempPath, generateExportTools, ref r_exportFilePathParam, ref r_exportDocumentId, ref r_exportObjectCaoId);
-                                }
-                                else
-                                {
-                                    GenerateExport exportObj = new GenerateExport();
-                                    exportObj.RunExport(uiApp, obj, objCreation, mSignal.Type, sharedParamFilePath, sharedParamFileTempPath, generateExportTools);
-                                }
+                                generateExportTools.mDontAllowQuit = true;
                             }
-                            catch (Exception e)
-                            {
-                                e.Message.ToString();
-                            }
-                            // Export exceptions are swallowed here, and the object then skips
-                            // SmartDownload.
-                            continue;
+                            // Removed before they are added, so the handlers stay subscribed once
+                            // however many objects are exported.
+                            uiApp.Application.FailuresProcessing -= generateExportTools.TemporaryFailureProcessor;
+                            uiApp.DialogBoxShowing -= generateExportTools.TemporaryDialogBoxShowingManager;
+                            uiApp.Application.FailuresProcessing += generateExportTools.TemporaryFailureProcessor;
+                            uiApp.DialogBoxShowing += generateExportTools.TemporaryDialogBoxShowingManager;
                         }
-
-                        if (SmartDownload.Apply(uiApp.Application, obj, objCreation, mSignal.Type, generateExportTools, sharedParamFilePath, sharedParamFileTempPath, true, false))
+                        BaseRevitObject obj = RevitObjectFactory.MakeRevitObject(uiApp.ActiveUIDocument, objCreation, mSignal.Type, ghostFlag);
+                        if (obj != null)
                         {
-                            if (mSignal.Type == BACCallback.DownloadType.kDataDownload)
-                                DisplayUserBaloonMsg(String.Format(RennoTor.Resources.UserMsgBACTransfertDone, RennoTor.Resources.DownloadDataCommandName));
-                            else if (!String.IsNullOrWhiteSpace(objCreation.CaoID) && mSignal.Type != BACCallback.DownloadType.kObjectUpdate)//An executing command of update, never return any cao id to apply on the family, and should not display any message
-                                DisplayUserBaloonMsg(String.Format(RennoTor.Resources.UserMsgBACTransfertDone, RennoTor.Resources.UpdateObjectCommandName));
+                            obj.VelbeRexId = objCreation.BACId;
+                            obj.VelbeRexRevision = objCreation.BACRevision;
+                            obj.VelbeRexModelId = objCreation.BACModelId;
+
+                            if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
+                            {
+                                try
+                                {
+                                    r_exportFormatParam = objCreation.CustomData.FindCustomData("ExportFormat");
+                                    // The ExportFormat custom data picks the path: "sync"
+                                    // synchronizes, "param" writes parameters and returns the ids and
+                                    // path by ref, and anything else runs a plain export.
+                                    if (r_exportFormatParam == "sync")
+                                    {
+                                        SynchronizeFile sync = new SynchronizeFile();
+                                        sync.Run(uiApp, obj, objCreation, mSignal.Type, sharedParamFilePath, sharedParamFileTempPath, generateExportTools);
+                                    }
+                                    else if (r_exportFormatParam == "param")
+                                    {
+                                        GenerateParam param = new GenerateParam();
+                                        param.Run(uiApp, obj, objCreation, mSignal.Type, sharedParamFilePath, sharedParamFileTempPath, generateExportTools, ref r_exportFilePathParam, ref r_exportDocumentId, ref r_exportObjectCaoId);
+                                    }
+                                    else
+                                    {
+                                        GenerateExport exportObj = new GenerateExport();
+                                        exportObj.RunExport(uiApp, obj, objCreation, mSignal.Type, sharedParamFilePath, sharedParamFileTempPath, generateExportTools);
+                                    }
+                                }
+                                catch (Exception e)
+                                {
+                                    e.Message.ToString();
+                                }
+                                // Export exceptions are swallowed here, and the object then skips
+                                // SmartDownload.
+                                continue;
+                            }
+
+                            if (SmartDownload.Apply(uiApp.Application, obj, objCreation, mSignal.Type, generateExportTools, sharedParamFilePath, sharedParamFileTempPath, true, false))
+                            {
+                                if (mSignal.Type == BACCallback.DownloadType.kDataDownload)
+                                    DisplayUserBaloonMsg(String.Format(RennoTor.Resources.UserMsgBACTransfertDone, RennoTor.Resources.DownloadDataCommandName));
+                                else if (!String.IsNullOrWhiteSpace(objCreation.CaoID) && mSignal.Type != BACCallback.DownloadType.kObjectUpdate)//An executing command of update, never return any cao id to apply on the family, and should not display any message
+                                    DisplayUserBaloonMsg(String.Format(RennoTor.Resources.UserMsgBACTransfertDone, RennoTor.Resources.UpdateObjectCommandName));
+                            }
                         }
                     }
-                }
-                catch (BACFileToRecentException ex)
-                {
-                    // During an export a modal message box would block Revit, so the exception is
-                    // rethrown instead; this ends the loop after the finally block has run.
-                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
-                        throw;
-                    MessageBox.Show(ex.Message, RennoTor.Resources.VelbeRexName);
-                }
-
-                catch (Exception e)
-                {
-                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
-                        throw;
-                    MessageBox.Show(e.Message, RennoTor.Resources.VelbeRexName);
-                }
-                finally
-                {
-                    // For an export, the finished command is sent for every object, even one that
-                    // failed; the arguments are filled only for the param format.
-                    if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
+                    catch (BACFileToRecentException ex)
                     {
-                        List<string> arguments = new List<string>();
-                        if (r_exportFormatParam == "param")
-                        {
-                            arguments.Add(r_exportObjectCaoId);
-                            arguments.Add(r_exportFormatParam);
-                            arguments.Add(r_exportFilePathParam);
-                        }
+                        // During an export a modal message box would block Revit, so the exception is
+                        // rethrown instead; this ends the loop after the finally block has run.
+                        if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
+                            throw;
+                        MessageBox.Show(ex.Message, RennoTor.Resources.VelbeRexName);
+                    }
 
-                        GlobalApplication.sBacEngineMgr.SendCommand("requestexportfinished", r_exportDocumentId, arguments.ToArray(), false);
+                    catch (Exception e)
+                    {
+                        if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)//We do not show the OK MessageBox with the transaction manager since revit crashes because of the executing thread waiting.
+                            throw;
+                        MessageBox.Show(e.Message, RennoTor.Resources.VelbeRexName);
+                    }
+                    finally
+                    {
+                        // For an export, the finished command is sent for every object, even one that
+                        // failed; the arguments are filled only for the param format.
+                        if (mSignal.Type == BACCallback.DownloadType.kGenerateExport)
+                        {
+                            List<string> arguments = new List<string>();
+                            if (r_exportFormatParam == "param")
+                            {
+                                arguments.Add(r_exportObjectCaoId);
+                                arguments.Add(r_exportFormatParam);
+                                arguments.Add(r_exportFilePathParam);
+                            }
+
+                            GlobalApplication.sBacEngineMgr.SendCommand("requestexportfinished", r_exportDocumentId, arguments.ToArray(), false);
+                        }
                     }
                 }
             }
-
-            if (mSignal.Type == BACCallback.DownloadType.kGenerateExport && generateExportTools != null)
+            finally
             {
-                uiApp.Application.FailuresProcessing -= generateExportTools.TemporaryFailureProcessor;
-                uiApp.DialogBoxShowing -= generateExportTools.TemporaryDialogBoxShowingManager;
+                if (mSignal.Type == BACCallback.DownloadType.kGenerateExport && generateExportTools != null)
+                {
+                    uiApp.Application.FailuresProcessing -= generateExportTools.TemporaryFailureProcessor;
+                    uiApp.DialogBoxShowing -= generateExportTools.TemporaryDialogBoxShowingManager;
+                }
+                // Also when an export exception is rethrown above; the task processor then answers
+                // the signal with the error through OnFailure.
+                GlobalApplication.sBacEngineMgr.DeveloperTools.StopGlobalCommand();
             }
-            // Handlers are removed and Done is called only when the loop completes; an export
-            // exception rethrown above skips both.
-            GlobalApplication.sBacEngineMgr.DeveloperTools.StopGlobalCommand();
             mSignal.Done("");
             stopWatch.Stop();
         }
