@@ -665,9 +665,15 @@ namespace BririTo
             //
             RhinoDoc oldRhinoDoc = rhinoObject.Document;
 
-            // Hide evrything but rhinoObject
+            // Hide evrything but rhinoObject; the objects hidden here and the user's selection are
+            // noted so that only they are put back after the capture.
+            List<Guid> hiddenObjectIds = new List<Guid>();
+            List<Guid> selectedObjectIds = new List<Guid>();
             foreach (RhinoObject rhinoObj in RhinoDoc.ActiveDoc.Objects)
             {
+              hiddenObjectIds.Add(rhinoObj.Id);
+              if (rhinoObj.IsSelected(false) != 0)
+                selectedObjectIds.Add(rhinoObj.Id);
               RhinoDoc.ActiveDoc.Objects.Hide(rhinoObj, true);
             }
             RhinoDoc.ActiveDoc.Objects.Show(rhinoObject, true);
@@ -725,7 +731,12 @@ namespace BririTo
             foreach (Rhino.DocObjects.RhinoObject rhinoObj in rhinoObjects)
             {
               rhinoObj.Select(false);
-              RhinoDoc.ActiveDoc.Objects.Show(rhinoObj, true);
+              if (hiddenObjectIds.Contains(rhinoObj.Id))
+                RhinoDoc.ActiveDoc.Objects.Show(rhinoObj, true);
+              else
+                RhinoDoc.ActiveDoc.Objects.Hide(rhinoObj, true);
+              if (selectedObjectIds.Contains(rhinoObj.Id))
+                rhinoObj.Select(true);
             }
 
             // Cache preview
